@@ -1,0 +1,7 @@
+using System;
+
+public sealed class MonoPInvokeCallbackAttribute : System.Attribute
+{
+  public MonoPInvokeCallbackAttribute(Type type) {
+  }
+}

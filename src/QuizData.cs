@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class QuizData : ScriptableObject {
+
+    protected string description;
+}

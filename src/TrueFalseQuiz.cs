@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to Quiz. It exists as a separate component type.
+/// </summary>
+public class TrueFalseQuiz : Quiz
+{
+}
