@@ -267,7 +267,7 @@ public class MenuUI : MonoBehaviour
     //Obtiene el String segun el item seleccionado. 
     void DropdownValueChanged(int newPosition)
     {
-        selectedCountry = CountriesDatabase.Keys.ElementAt(newPosition - 1);
+        selectedCountry = CountriesDatabase.FirstOrDefault(x => x.Value == countryList.options[newPosition].text).Key;
     }
 
     public void ToggleInputType(InputField passwordInput)

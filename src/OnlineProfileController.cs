@@ -1,0 +1,7 @@
+public class OnlineProfileController : ProfileController
+{
+    public void SetProfile(Player player)
+    {
+        SetLocalPlayerProfile(player);
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PopupReceivedUI : MonoBehaviour
+{
+    [SerializeField] private Text from = null;
+    [SerializeField] private Text nickname = null;
+    [SerializeField] private Text text = null;
+    [SerializeField] private Button close = null;
+
+    private void Start() => close.onClick.AddListener(() => gameObject.SetActive(false));
+
+    public void SetPopupValues(string from, string nickname, string text)
+    {
+        this.from.text = from;
+        this.nickname.text = nickname;
+        this.text.text = text;
+    }
+}

@@ -1,0 +1,174 @@
+// Stand-in for Unity's static services and device inputs (engine stub).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+
+namespace UnityEngine;
+
+public static class Debug
+{
+    public static void Log(object message) => Console.WriteLine(message);
+    public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
+    public static void LogError(object message) => Console.WriteLine("Error: " + message);
+}
+
+public static class Time
+{
+    public static float time, deltaTime, unscaledDeltaTime;
+}
+
+public enum SystemLanguage
+{
+    English, French, German, Italian, Portuguese, Spanish, Unknown
+}
+
+public static class Application
+{
+    public static string version = "1.0.0";
+    public static SystemLanguage systemLanguage = SystemLanguage.Spanish;
+    public static string persistentDataPath => PlayerPrefs.Folder;
+
+    public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
+
+    public static void Quit()
+    {
+        Debug.Log("Application.Quit");
+        Host.QuitRequested = true;
+    }
+}
+
+public static class PlayerPrefs
+{
+    static string _folder = Directory.GetCurrentDirectory();
+    static Dictionary<string, object> _d;
+
+    public static string Folder { get => _folder; set { _folder = value; _d = null; } }
+
+    static string F => Path.Combine(_folder, "prefs.json");
+    static Dictionary<string, object> D => _d ??= File.Exists(F) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(F)) : new();
+
+    static void Set(string k, object v)
+    {
+        D[k] = v;
+        Save();
+    }
+
+    public static void Save()
+    {
+        Directory.CreateDirectory(_folder);
+        File.WriteAllText(F, JsonConvert.SerializeObject(D));
+    }
+
+    public static void SetString(string key, string value) => Set(key, value);
+    public static void SetInt(string key, int value) => Set(key, value);
+    public static void SetFloat(string key, float value) => Set(key, value);
+    public static string GetString(string key, string defaultValue = "") => D.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+    public static int GetInt(string key, int defaultValue = 0) => D.TryGetValue(key, out var v) && !(v is string) ? Convert.ToInt32(v) : defaultValue;
+    public static float GetFloat(string key, float defaultValue = 0) => D.TryGetValue(key, out var v) && !(v is string) ? Convert.ToSingle(v) : defaultValue;
+    public static bool HasKey(string key) => D.ContainsKey(key);
+
+    public static void DeleteKey(string key)
+    {
+        if (D.Remove(key)) Save();
+    }
+
+    public static void DeleteAll()
+    {
+        D.Clear();
+        Save();
+    }
+}
+
+public static class Resources
+{
+    public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+
+    public static Object Load(string path, Type systemTypeInstance)
+    {
+        foreach (var e in new[] { ".json", ".xml", ".txt" })
+        {
+            var f = Path.Combine(AppContext.BaseDirectory, "Resources", path + e);
+            if (File.Exists(f)) return new TextAsset(File.ReadAllText(f)) { name = Path.GetFileName(path) };
+        }
+        return null;
+    }
+}
+
+public enum LocationServiceStatus
+{
+    Stopped, Initializing, Running, Failed
+}
+
+public struct LocationInfo
+{
+    public float latitude, longitude, altitude, horizontalAccuracy, verticalAccuracy;
+    public double timestamp;
+}
+
+public class LocationService
+{
+    bool _on;
+    public bool isEnabledByUser = true;
+    public LocationInfo lastData;
+    public LocationServiceStatus status => lastData.timestamp > 0 ? LocationServiceStatus.Running : _on ? LocationServiceStatus.Initializing : LocationServiceStatus.Stopped;
+    public void Start(float desiredAccuracyInMeters = 10, float updateDistanceInMeters = 10) => _on = true;
+    public void Stop() => _on = false;
+}
+
+public class Compass
+{
+    public bool enabled = true;
+    public float trueHeading;
+}
+
+public class Gyroscope
+{
+    public bool enabled = true;
+}
+
+public static class Input
+{
+    public static LocationService location = new();
+    public static Compass compass = new();
+    public static Gyroscope gyro = new();
+}
+
+public static class SystemInfo
+{
+    public static bool supportsGyroscope = true;
+    public static string deviceUniqueIdentifier = "device-0001";
+}
+
+public static class Screen
+{
+    public static int width = 1080, height = 1920, sleepTimeout;
+}
+
+public static class SleepTimeout
+{
+    public const int NeverSleep = -1, SystemSetting = -2;
+}
+
+public enum TextAnchor
+{
+    UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
+}
+
+public class GUIStyleState
+{
+    public Color textColor;
+}
+
+public class GUIStyle
+{
+    public TextAnchor alignment;
+    public int fontSize;
+    public GUIStyleState normal = new();
+}
+
+public static class GUI
+{
+    public static List<string> Labels = new();
+    public static void Label(Rect position, string text, GUIStyle style = null) => Labels.Add(text);
+}
