@@ -170,7 +170,7 @@ public class AuthManager : MonoBehaviour
         }
 		else {
 			menuUI.popUpSignup.SetActive (true);
-			menuUI.popUpSignup.GetComponentInChildren<Text>().text = res [0] ["message"].ToString();
+			menuUI.popUpSignup.GetComponentInChildren<Text>().text = res [0] ["message"].str;
 		}
         LoadingPopUp.Instance.Close();
 		menuUI.btnSignUp.interactable = true;
@@ -270,6 +270,7 @@ public class AuthManager : MonoBehaviour
         if (!InputValidator.ValidateEmailRegex(input.text) || Ext.IsNullOrEmpty(input.text))
         {
             textPopUp.text = LanguageController.GetTranslatedLabel("lblPassRecoverNoEmail");
+            LoadingPopUp.Instance.Close();
             menuUI.popUpRecoverPassword.SetActive(true);
         }
         else

@@ -30,7 +30,9 @@ public class CardAlbum : MonoBehaviour
             if (card == null) continue;
             var row = ObjectPool.Spawn(rowPrefab, rowsParent);
             _rows.Add(row);
+            row.name = "Card" + id;
             row.GetComponentInChildren<Text>().text = card.name;
+            row.GetComponentInChildren<Image>().sprite = card.icon;
             var button = row.GetComponent<Button>();
             button.onClick.RemoveAllListeners();
             button.onClick.AddListener(() => ShowCard(card));

@@ -233,8 +233,8 @@ public class MenuUI : MonoBehaviour
 
             case SystemLanguage.English:
                 CountriesDatabase.Add(countriesData.alpha2Code,
-                    translations.es != null ? translations.es : countriesData.name);
-                option.text = translations.es != null ? translations.es : countriesData.name;
+                    countriesData.name);
+                option.text = countriesData.name;
                 option.image = countriesData.flagSprite;
                 break;
 

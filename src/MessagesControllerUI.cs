@@ -159,7 +159,7 @@ public class MessagesControllerUI : MonoBehaviour
         var instancedMsgUi = ObjectPool.Spawn(sentInvitationPrefab, sentParent).GetComponent<SentMessageUI>();
         const string _invitation = "Le has invitado a unirse a tu eTeam";
         instancedMsgUi.SetInvitationBox(invitation, _invitation,Invitation.InvitationState.Pending);
-        _localPlayerUI.SetCantMessages(1);
+        if (invitation.currentState == Invitation.InvitationState.Pending) _localPlayerUI.SetCantMessages(1);
         SentMessageUi.Add(instancedMsgUi);
     }
 

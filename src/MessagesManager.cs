@@ -78,11 +78,7 @@ public class MessagesManager : MonoBehaviour
             Ns.EmitToServer(Data(), "getInvitations", i =>
             {
                 if (!Ok(i)) return;
-                foreach (var inv in Get<Invitation>(i, "received"))
-                {
-                    inv.id = "i" + inv.id; // rows are found by id, and message ids may equal invitation ids
-                    _ui.SetInvitationsPrefab(inv);
-                }
+                foreach (var inv in Get<Invitation>(i, "received")) _ui.SetInvitationsPrefab(inv);
                 foreach (var inv in Get<Invitation>(i, "sent")) _ui.SetSentInvitationPrefab(inv);
                 Check();
                 done();
@@ -134,12 +130,13 @@ public class MessagesManager : MonoBehaviour
     public void AnswerInvitation(string invitationId, bool accept)
     {
         var d = Data();
-        d.AddField("invitationId", invitationId.Substring(1));
+        d.AddField("invitationId", invitationId);
         d.AddField("accept", accept);
         Ns.EmitToServer(d, "answerInvitation", r =>
         {
-            if (Ok(r)) _ui.UpdateRecieveInvitationState(invitationId,
-                accept ? Invitation.InvitationState.Acepted : Invitation.InvitationState.Rejected);
+            if (!Ok(r)) return;
+            _ui.UpdateRecieveInvitationState(invitationId, accept ? Invitation.InvitationState.Acepted : Invitation.InvitationState.Rejected);
+            FindObjectOfType<LocalPlayerUI>().SetCantMessages(-1);
         });
     }
 }

@@ -15,6 +15,7 @@ public class PickerControllerV2 : MonoBehaviour
                 return;
             }
             texture = picked;
+            texture.name = System.IO.Path.GetFileNameWithoutExtension(path);
             isImagePick = true;
             GetComponent<MenuUI>().profileImg.sprite = StringTransformer.TextureToSprite(texture);
         });

@@ -206,7 +206,7 @@ public class PlayersManager : MonoBehaviour
 
     private void PoolPlayer(HumanPlayer toBePooledPlayer)
     {
-        toBePooledPlayer.gameObject.SetActive(false);
+        toBePooledPlayer.transform.parent.gameObject.SetActive(false);
         pooledPlayers.Push(toBePooledPlayer);
     }
 

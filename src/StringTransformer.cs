@@ -30,6 +30,8 @@ public static class StringTransformer
 
     public static Sprite TextureToSprite(Texture2D texture)
     {
-        return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+        var sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+        sprite.name = texture.name;
+        return sprite;
     }
 }

@@ -195,7 +195,7 @@ public class TriviaController : MonoBehaviour
             imagenPersonaje.sprite = imagen.sprite = _cardDb.SearchByID(itemSeleccionado.itemId).art;
             premio.text = _cardDb.GetItem(itemSeleccionado.itemId).ItemName;
 
-            if (!this.answerAttempt)
+            if (!this.answerAttempt && !cartaActual.IsDirty)
             {
                 this.isTriviaOpened = true;
                 AnimController.OpenTrivia();

@@ -1,7 +1,10 @@
+global using Xunit;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using GameServerStandIn;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // One server stand-in on a free loopback port and a PlayerPrefs folder; Play runs the player with typed commands.
 public sealed class GameRun : IDisposable
@@ -12,6 +15,7 @@ public sealed class GameRun : IDisposable
 
     public GameRun()
     {
+        ThreadPool.SetMinThreads(32, 32);
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
         Port = ((IPEndPoint)l.LocalEndpoint).Port;

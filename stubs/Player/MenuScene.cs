@@ -54,7 +54,7 @@ public static partial class Scenes
         ui.inputPassLogin.inputType = InputField.InputType.Password;
         Btn("btnShowPass", login.transform, () => ui.ToggleInputType(ui.inputPassLogin));
         ui.btnLogin = Btn("btnLogin", login.transform, auth.Login, "Iniciar Sesión");
-        ui.popUpLogin = Popup("popUpLogin", login.transform);
+        ui.popUpLogin = Popup("popUpLogin", canvas.transform);
         ui.btnClosePopUp = ui.popUpLogin.transform.Find("btnClose").GetComponent<Button>();
         ui.btnGoStore = Btn("btnGoStore", ui.popUpLogin.transform, null, "Descargar");
         ui.btnAlertPlay = Btn("btnAlertPlay", ui.popUpLogin.transform, null, "Jugar");

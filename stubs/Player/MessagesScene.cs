@@ -1,9 +1,61 @@
 // Stand-in for the Unity scene "InGame": the messages part.
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
     static void Messages(Transform hud)
     {
+        var panel = Go("Messages", hud, false);
+        var t = panel.transform;
+        var ui = panel.AddComponent<MessagesControllerUI>();
+        var counters = new[] { "cantMessagesReceived", "cantMessagesPend" }.Select(n =>
+        {
+            var label = Label(n, Go(n + "Badge", t, false).transform, "0");
+            Set(ui, n, label);
+            return label;
+        }).ToArray();
+        Set(panel.AddComponent<MessagesManager>(), "counters", counters);
+        ui.dontReceivedMessages = Off(Label("dontReceivedMessages", t, "No tienes mensajes"));
+        ui.dontSentMessages = Off(Label("dontSentMessages", t, "No has enviado mensajes"));
+        Set(ui, "receivedPrefab", Row<ReceiveMessageUI>("MessageRow", "newMessagesCant", "Nuevo"));
+        Set(ui, "recieveInvitationPrefab", Row<ReceiveMessageUI>("InvitationRow", "newMessagesCant", "Nuevo",
+            "_pendingUi", "Pendiente", "_acceptedUi", "Aceptada", "_rejectedUi", "Rechazada"));
+        Set(ui, "sentPrefab", Row<SentMessageUI>("SentRow"));
+        Set(ui, "sentInvitationPrefab", Row<SentMessageUI>("SentInvitationRow"));
+        Set(ui, "popupNewMessage", Pop<PopupNewMessageUI>("popupNewMessage", t, true));
+        Set(ui, "popupReceived", Pop<PopupReceivedUI>("popupReceived", t, false));
+        Set(ui, "popupInvitation", Pop<PopupInvitationUI>("popupInvitation", t, true));
+        Fill(ui);
+        Set(ui, "_refreshAnimation", Get<Button>(ui, "_refreshMessages").gameObject.AddComponent<Animation>());
+        Btn("btnClose", t, () => panel.SetActive(false));
+        var open = Btn("btnMessages", hud, () => panel.SetActive(true), "Mensajes");
+        Get<Text>(hud.GetComponent<LocalPlayerUI>(), "badge").transform.SetParent(open.transform);
+    }
+
+    static GameObject Off(Component c)
+    {
+        c.gameObject.SetActive(false);
+        return c.gameObject;
+    }
+
+    // A list row prefab; labels are (field, text) pairs for the row's marks.
+    static GameObject Row<T>(string name, params string[] labels) where T : Component
+    {
+        var row = Go(name);
+        Host.Prefab(row);
+        var c = row.AddComponent<T>();
+        for (int i = 0; i < labels.Length; i += 2) Set(c, labels[i], Label(labels[i], row.transform, labels[i + 1]).gameObject);
+        Fill(c);
+        return row;
+    }
+
+    static GameObject Pop<T>(string name, Transform parent, bool close) where T : Component
+    {
+        var popup = Go(name, parent, false);
+        Fill(popup.AddComponent<T>());
+        if (close) Btn("btnClose", popup.transform, () => popup.SetActive(false));
+        return popup;
     }
 }

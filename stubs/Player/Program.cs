@@ -22,7 +22,7 @@ public static class Program
         PlayerPrefs.Folder = Env("PREFS_DIR", "prefs");
         Application.version = Env("APP_VERSION", "1.0.0");
         Application.systemLanguage = Enum.Parse<SystemLanguage>(Env("LANGUAGE", "Spanish"));
-        Input.compass.enabled = Env("COMPASS", "true") == "true";
+        Input.compass.supported = Env("COMPASS", "true") == "true";
         SystemInfo.supportsGyroscope = Input.gyro.enabled = Env("GYRO", "true") == "true";
         var fb = Env("FB_ACCOUNT", null)?.Split('|');
         if (fb != null) FB.Account = new FBAccount { name = fb[0], email = fb[1], picture = Scenes.Blank("facebook").texture };
@@ -43,11 +43,10 @@ public static class Program
         int waitFrames = 0;
         while (!Host.QuitRequested)
         {
-            if (waitFrames > 0) waitFrames--;
-            else if (lines.TryDequeue(out var line)) waitFrames = Run(line.Trim());
-            if (Host.QuitRequested) break;
             Host.Step(1f / 30);
             Thread.Sleep(frameMs);
+            if (waitFrames > 0) waitFrames--;
+            else if (lines.TryDequeue(out var line)) waitFrames = Run(line.Trim());
         }
         Host.Quit();
     }

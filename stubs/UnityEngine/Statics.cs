@@ -118,7 +118,9 @@ public class LocationService
 
 public class Compass
 {
-    public bool enabled = true;
+    public bool supported = true;
+    bool _on;
+    public bool enabled { get => _on && supported; set => _on = value; }
     public float trueHeading;
 }
 
