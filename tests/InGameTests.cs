@@ -5,9 +5,9 @@ public class InGameTests
 {
     // Signs in (null: with the remembered account), runs `mid`, then the device reports its location.
     static string In(string nick, string mid = "") => (nick == null ? "click btnPlay" : $"click btnLoginSession; type inputUserLogin {nick}; type inputPassLogin secreto1; click btnLogin")
-        + $"; wait 3; {mid}gps -34.6037 -58.3816; wait 1; ";
+        + $"; wait 5; {mid}gps -34.6037 -58.3816; wait 1; ";
 
-    const string New = "click BtnCreateAccount; type inputUserSignup rosarosa; type inputFirstName Rosa; type inputLastName Diaz; type inputEmailSignup rosa@example.com; type inputPassSignup secreto1; toggle checkTerms; click btnSignUp; wait 3; click btnPicture; select countryList 1; type city Lima; click btnProfile; click btnFemale; click btnNextSkin; click btnConfirmCharacter; wait 3; gps -34.6037 -58.3816; wait 1; ";
+    const string New = "click BtnCreateAccount; type inputUserSignup rosarosa; type inputFirstName Rosa; type inputLastName Diaz; type inputEmailSignup rosa@example.com; type inputPassSignup secreto1; toggle checkTerms; click btnSignUp; wait 5; click btnPicture; select countryList 1; type city Lima; click btnProfile; click btnFemale; click btnNextSkin; click btnConfirmCharacter; wait 5; gps -34.6037 -58.3816; wait 1; ";
 
     // Walks north from the start: 6036 is 13 map units away, 6035 27, 6034 40, 6033 54, 6016 284, 6014 311.
     static string Go(string lat) => $"gps -34.{lat} -58.3816; wait 1; ";
@@ -56,8 +56,8 @@ public class InGameTests
     {
         using var g = new GameRun();
         var run = Task.Run(() => g.Play(In("maria") + Go("6035") + "show; wait 30"));
-        Assert.True(SpinWait.SpinUntil(() => (int)P(g, "maria")["score"] == 123, 60000));
-        Assert.False(run.IsCompleted);
+        Assert.True(SpinWait.SpinUntil(() => (int)P(g, "maria")["score"] == 123, 30000));
+        Assert.False(run.IsCompleted); // sent by the 15 s timer, long before the quit
         Assert.Contains("LocalPlayer: at 0,27", GameRun.Screen(await run, "LocalPlayer"));
     }
 
@@ -65,7 +65,7 @@ public class InGameTests
     public void AnotherPlayerAppearsWithItsSkinWalksPast50UnitsAndLeaves()
     {
         using var g = new GameRun();
-        var (seen, _) = Two(g, In("maria") + Watch(60), In("juan") + Go("6034") + Go("6033") + "wait 2; click btnQuit");
+        var (seen, _) = Two(g, In("maria") + Watch(60), In("juan") + Go("6034") + Go("6033") + "wait 3; click btnQuit");
         Assert.Contains("NetworkPlayer(Clone)/Player/chibiMale/Body: skin cz_m_01", seen);
         Assert.Contains("NetworkPlayer(Clone): at 0,0", seen);
         Assert.DoesNotContain("NetworkPlayer(Clone): at 0,40", seen);
@@ -79,7 +79,7 @@ public class InGameTests
         using var g = new GameRun();
         var png = Path.Combine(g.Prefs, "me.png");
         File.WriteAllBytes(png, new UnityEngine.Texture2D(8, 8).EncodeToPNG());
-        var (_, o) = Two(g, New + "wait 20", In("maria") + "tap NetworkPlayer(Clone); wait 1; show; click exitBtn; show", "GALLERY_IMAGE=" + png);
+        var (_, o) = Two(g, New + "wait 25", In("maria") + "tap NetworkPlayer(Clone); wait 1; show; click exitBtn; show", "GALLERY_IMAGE=" + png);
         var popup = Before(o);
         foreach (var line in new[] { "NetworkPlayer(Clone)/Player/chibiFemale/Body: skin cz_f_02", "Content/typeName: \"rosarosa\"",
             "Content/typeImage: image", "OnlineProfile/nickname: \"rosarosa\"", "OnlineProfile/ciudad: \"Lima\"", "OnlineProfile/picture: image" })

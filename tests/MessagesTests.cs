@@ -5,7 +5,6 @@ using static NorviRen.FollowDORLATRA.Mensajeria.Message.MessageState;
 public class MessagesTests
 {
     // Each running player ties up a pool thread (its output read); the in-process server needs free ones.
-    static MessagesTests() => ThreadPool.SetMinThreads(16, 16);
 
     // Signs in (own PlayerPrefs, so players may run side by side), opens the messages screen, then does `then`.
     static string Inbox(GameRun g, string nick, string then) => g.Play("gps -34.6037 -58.3816; click btnLoginSession; type inputUserLogin " + nick

@@ -1,8 +1,5 @@
 public class RankingTests
 {
-    // The server stand-in answers on pool threads; with few cores the test host's pool starts too small and replies lag by seconds.
-    public RankingTests() => ThreadPool.SetMinThreads(16, 16);
-
     const string Panel = "HUD/RankingsPanel/";
     const string Seed = "Podium1 1 lucia 300 | Podium2 2 juan 250 | Podium3 3 maria 120 | ";
 

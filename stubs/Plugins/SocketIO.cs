@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using WebSocketSharp;
 
@@ -34,7 +35,17 @@ namespace SocketIO
                 Debug.LogError("SocketIO: cannot connect to " + url);
         }
 
-        public void Close() => _ws?.Close();
+        // Says goodbye with an acknowledged frame and waits for its reply, so that the server has handled every frame sent before.
+        public void Close()
+        {
+            if (IsConnected)
+            {
+                Emit("disconnect", new JSONObject(), _ => { });
+                for (int i = 0; i < 200 && !_inbox.ToArray().Any(m => m.StartsWith("43" + _ackId + "[")); i++)
+                    System.Threading.Thread.Sleep(10);
+            }
+            _ws?.Close();
+        }
 
         public void On(string ev, Action<SocketIOEvent> handler)
         {
