@@ -3,7 +3,7 @@ using System.Collections.Generic;
 public class Player
 {
     public int id;
-    public string nickname, email, tipo, eteam, pais, extraData;
+    public string nickname, tipo, pais, extraData;
     public int score, monedas, hidratacion, energia, salud;
     public List<int> inventory;
     public ExtraData1 extraData1;

@@ -23,10 +23,6 @@ namespace GoShared
 
         public Vector3 convertCoordinateToVector() => new Vector3((float)(R * Rad(longitude - worldOrigin.longitude)), 0,
             (float)(R * (MercY(latitude) - MercY(worldOrigin.latitude))));
-
-        public static Coordinates convertVectorToCoordinates(Vector3 v) => new Coordinates(
-            (2 * Math.Atan(Math.Exp(v.z / R + MercY(worldOrigin.latitude))) - Math.PI / 2) * 180 / Math.PI,
-            worldOrigin.longitude + v.x / R * 180 / Math.PI);
     }
 
     public class GOLocationEvent : UnityEvent<Coordinates> { }

@@ -1,7 +1,5 @@
 // Stand-in for the JSONObject plug-in, over Newtonsoft's JToken.
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -37,9 +35,6 @@ public class JSONObject
     public JSONObject this[string key] => Of(_t[key]);
     public string str => (string)_t;
     public int Count => _t is JContainer c ? c.Count : 0;
-    public List<JSONObject> list => (_t is JObject o ? o.PropertyValues() : _t.Children()).Select(Of).ToList();
-    public List<string> keys => ((JObject)_t).Properties().Select(p => p.Name).ToList();
-    public bool IsNull => _t.Type == JTokenType.Null;
 
     public void AddField(string name, string v) => Add(name, v);
     public void AddField(string name, int v) => Add(name, v);

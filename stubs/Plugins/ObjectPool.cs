@@ -27,13 +27,6 @@ public static class ObjectPool
         return n;
     }
 
-    public static GameObject Spawn(GameObject prefab, Transform parent, Vector3 position)
-    {
-        var o = Spawn(prefab, parent);
-        o.transform.position = position;
-        return o;
-    }
-
     public static void Recycle(this GameObject obj)
     {
         if (!_prefabOf.TryGetValue(obj, out var prefab))
