@@ -12,228 +12,287 @@ public class GameServer
     public string Version, UrlPlayStore;
     public JArray Players, Items, Questions, MapItems, Messages, Invitations, Answers = new();
     public Dictionary<string, JObject> Online = new();
-    static string[] Extra = { "imagenPerfil", "firstName", "lastName", "pais", "region", "ciudad", "diocesis", "parroquia", "numeroTelefono", "acercaDeMi", "lenguaje" };
-    readonly Dictionary<string, int> _turns = new();
-    readonly WebSocketServer _ws;
 
-    class Conn : WebSocketBehavior
+    static string[] ExtraDataFields = { "imagenPerfil", "firstName", "lastName", "pais", "region", "ciudad",
+        "diocesis", "parroquia", "numeroTelefono", "acercaDeMi", "lenguaje" };
+
+    readonly Dictionary<string, int> _turns = new();
+    readonly WebSocketServer _server;
+
+    class Connection : WebSocketBehavior
     {
-        public GameServer S;
-        protected override void OnMessage(MessageEventArgs e) => S.OnFrame(ID, e.Data);
-        protected override void OnClose(CloseEventArgs e) => S.Leave(ID);
+        public GameServer Server;
+
+        protected override void OnMessage(MessageEventArgs e) => Server.OnFrame(ID, e.Data);
+
+        protected override void OnClose(CloseEventArgs e) => Server.Leave(ID);
     }
 
     public GameServer(int port, string seedPath)
     {
-        var s = JObject.Parse(File.ReadAllText(seedPath));
-        JArray A(string k) => (JArray)s[k];
-        (Version, UrlPlayStore) = (S(s["version"]), S(s["urlPlayStore"]));
-        (Players, Items, Questions, MapItems, Messages, Invitations) = (A("players"), A("items"), A("questions"), A("mapItems"), A("messages"), A("invitations"));
-        _ws = new WebSocketServer("ws://127.0.0.1:" + port);
-        _ws.Log.Output = (d, f) => { };
-        _ws.AddWebSocketService<Conn>("/socket.io/", c => { c.S = this; c.IgnoreExtensions = true; });
+        var seed = JObject.Parse(File.ReadAllText(seedPath));
+        JArray Seed(string key) => (JArray)seed[key];
+        (Version, UrlPlayStore) = ((string)seed["version"], (string)seed["urlPlayStore"]);
+        (Players, Items, Questions) = (Seed("players"), Seed("items"), Seed("questions"));
+        (MapItems, Messages, Invitations) = (Seed("mapItems"), Seed("messages"), Seed("invitations"));
+        _server = new WebSocketServer("ws://127.0.0.1:" + port);
+        _server.Log.Output = (data, file) => { };
+        _server.AddWebSocketService<Connection>("/socket.io/", c => { c.Server = this; c.IgnoreExtensions = true; });
     }
 
-    public void Start() => _ws.Start();
+    public void Start() => _server.Start();
 
-    public void Stop() => _ws.Stop();
+    public void Stop() => _server.Stop();
 
-    void OnFrame(string sid, string f)
+    // "42" + optional ack id + ["event", {data}]; an ack id gets "43" + id + [reply] back.
+    void OnFrame(string session, string frame)
     {
-        if (!f.StartsWith("42")) return;
-        int i = 2;
-        while (i < f.Length && char.IsDigit(f[i])) i++;
+        if (!frame.StartsWith("42")) return;
+        int ackEnd = 2;
+        while (ackEnd < frame.Length && char.IsDigit(frame[ackEnd])) ackEnd++;
         JObject reply;
         lock (this)
         {
             try
             {
-                var a = JArray.Parse(f[i..]);
-                reply = Handle(sid, S(a[0]), a.Count > 1 ? a[1] as JObject ?? new JObject() : new JObject());
+                var message = JArray.Parse(frame[ackEnd..]);
+                var data = message.Count > 1 ? message[1] as JObject ?? new JObject() : new JObject();
+                reply = Handle(session, (string)message[0], data);
             }
             catch (Exception e)
             {
-                reply = F(e.Message);
+                reply = Fail(e.Message);
             }
         }
-        if (i > 2) Send(sid, "43" + f[2..i] + new JArray(reply).ToString(Formatting.None));
+        if (ackEnd > 2) Send(session, "43" + frame[2..ackEnd] + new JArray(reply).ToString(Formatting.None));
     }
 
-    void Send(string sid, string frame)
+    void Send(string session, string frame)
     {
-        try { _ws.WebSocketServices["/socket.io"].Sessions.SendTo(frame, sid); } catch { }
+        try { _server.WebSocketServices["/socket.io"].Sessions.SendTo(frame, session); } catch { }
     }
 
-    void Push(string sid, string ev, JObject data) => Send(sid, "42" + new JArray(ev, data).ToString(Formatting.None));
+    void Push(string session, string eventName, JObject data) =>
+        Send(session, "42" + new JArray(eventName, data).ToString(Formatting.None));
 
-    void Leave(string sid)
+    void Leave(string session)
     {
         lock (this)
-            if (Online.Remove(sid, out var m))
-                foreach (var s in Online.Keys) Push(s, "disconnectPlayer", new JObject { ["data"] = new JObject { ["id"] = m["id"] } });
+        {
+            if (!Online.Remove(session, out var left)) return;
+            foreach (var other in Online.Keys)
+                Push(other, "disconnectPlayer", new JObject { ["data"] = new JObject { ["id"] = left["id"] } });
+        }
     }
 
-    static JObject R(bool ok, params object[] kv)
+    static JObject Reply(bool success, params object[] pairs)
     {
-        var o = new JObject { ["success"] = ok };
-        for (int i = 0; i < kv.Length; i += 2) o[(string)kv[i]] = kv[i + 1] as JToken ?? new JValue(kv[i + 1]);
-        return o;
+        var reply = new JObject { ["success"] = success };
+        for (int i = 0; i < pairs.Length; i += 2)
+            reply[(string)pairs[i]] = pairs[i + 1] as JToken ?? new JValue(pairs[i + 1]);
+        return reply;
     }
 
-    static JObject F(string m) => R(false, "message", m);
+    static JObject Fail(string message) => Reply(false, "message", message);
 
-    static double D(JToken t) => double.TryParse(t?.ToString(Formatting.None).Trim('"').Replace(NumberFormatInfo.CurrentInfo.NumberDecimalSeparator, ".").Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0;
-
-    static int I(JToken t) => (int)Math.Round(D(t));
-
-    static bool B(JToken t) => bool.TryParse(t?.ToString(), out var b) && b;
-
-    static string S(JToken t) => (string)t;
-
-    static bool Eq(JToken a, JToken b) => S(b) is { Length: > 0 } v && v.Equals(S(a), StringComparison.OrdinalIgnoreCase);
-
-    static double Km(double a, double b, double c, double d)
+    static double ToDouble(JToken token)
     {
-        double r = Math.PI / 180, x = Math.Sin((c - a) * r / 2), y = Math.Sin((d - b) * r / 2);
-        return 12742 * Math.Asin(Math.Sqrt(x * x + Math.Cos(a * r) * Math.Cos(c * r) * y * y));
+        var text = token?.ToString(Formatting.None).Trim('"')
+            .Replace(NumberFormatInfo.CurrentInfo.NumberDecimalSeparator, ".").Replace(',', '.');
+        return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? number : 0;
     }
 
-    JToken P(JToken id) => Players.FirstOrDefault(p => (int)p["id"] == I(id));
+    static int ToInt(JToken token) => (int)Math.Round(ToDouble(token));
 
-    JToken By(string k, JToken v) => Players.FirstOrDefault(p => Eq(p[k], v));
+    static bool ToBool(JToken token) => bool.TryParse(token?.ToString(), out var value) && value;
 
-    static JObject Out(JToken p) => new JObject(((JObject)p).Properties().Where(x => x.Name != "password"));
+    static bool SameText(JToken actual, JToken wanted) =>
+        (string)wanted is { Length: > 0 } text && text.Equals((string)actual, StringComparison.OrdinalIgnoreCase);
 
-    static JToken Received(JToken m) => S(m["currentState"]) == "Sent" ? new JObject(((JObject)m).Properties()) { ["currentState"] = "Received" } : m;
-
-    string Taken(JObject r) => By("nickname", r["nickname"]) != null ? "El nickname ya está en uso" : By("email", r["email"]) != null ? "El email ya está registrado" : null;
-
-    JObject Handle(string sid, string ev, JObject r)
+    static double HaversineKm(double lat1, double lng1, double lat2, double lng2)
     {
-        var who = P(r["playerId"]);
-        JToken Me() => who ?? throw new Exception("Jugador no encontrado");
-        var nick = S(who?["nickname"]);
-        switch (ev)
+        double degree = Math.PI / 180;
+        double sinLat = Math.Sin((lat2 - lat1) * degree / 2), sinLng = Math.Sin((lng2 - lng1) * degree / 2);
+        double h = sinLat * sinLat + Math.Cos(lat1 * degree) * Math.Cos(lat2 * degree) * sinLng * sinLng;
+        return 12742 * Math.Asin(Math.Sqrt(h));
+    }
+
+    JToken PlayerById(JToken id) => Players.FirstOrDefault(p => (int)p["id"] == ToInt(id));
+
+    JToken PlayerBy(string field, JToken value) => Players.FirstOrDefault(p => SameText(p[field], value));
+
+    static JObject WithoutPassword(JToken player) =>
+        new JObject(((JObject)player).Properties().Where(p => p.Name != "password"));
+
+    static JToken AsReceived(JToken message) =>
+        (string)message["currentState"] == "Sent"
+            ? new JObject(((JObject)message).Properties()) { ["currentState"] = "Received" } : message;
+
+    string RegistrationConflict(JObject data) =>
+        PlayerBy("nickname", data["nickname"]) != null ? "El nickname ya está en uso"
+        : PlayerBy("email", data["email"]) != null ? "El email ya está registrado" : null;
+
+    JObject Handle(string session, string eventName, JObject data)
+    {
+        var player = PlayerById(data["playerId"]);
+        // Required sender; reads `player` at call time (updatePlayerStatus reassigns it).
+        JToken Sender() => player ?? throw new Exception("Jugador no encontrado");
+        var nick = (string)player?["nickname"];
+        switch (eventName)
         {
             case "login":
-                var p = By("nickname", r["email"]) ?? By("email", r["email"]);
-                if (p == null) return F("Usuario no registrado");
-                if (!B(r["loggedInFacebook"]) && S(p["password"]) != S(r["password"])) return F("Contraseña incorrecta");
-                var o = R(true, "message", "Bienvenido " + p["nickname"], "player", Out(p));
-                if (System.Version.TryParse(S(r["version"]), out var v) && v < System.Version.Parse(Version)) o["urlPlayStore"] = UrlPlayStore;
-                return o;
+                var account = PlayerBy("nickname", data["email"]) ?? PlayerBy("email", data["email"]);
+                if (account == null) return Fail("Usuario no registrado");
+                if (!ToBool(data["loggedInFacebook"]) && (string)account["password"] != (string)data["password"])
+                    return Fail("Contraseña incorrecta");
+                var reply = Reply(true, "message", "Bienvenido " + account["nickname"], "player", WithoutPassword(account));
+                if (System.Version.TryParse((string)data["version"], out var clientVersion)
+                    && clientVersion < System.Version.Parse(Version))
+                    reply["urlPlayStore"] = UrlPlayStore;
+                return reply;
             case "registerValidation":
-                return Taken(r) is string t ? F(t) : R(true);
+                return RegistrationConflict(data) is string problem ? Fail(problem) : Reply(true);
             case "register":
-                var guest = B(r["guest"]);
-                if (!guest && Taken(r) is string t2) return F(t2);
-                int id = Players.Select(x => (int)x["id"]).DefaultIfEmpty().Max() + 1;
-                var x = new JObject();
-                foreach (var k in Extra) x[k] = r[k] ?? "";
-                p = new JObject
+                var guest = ToBool(data["guest"]);
+                if (!guest && RegistrationConflict(data) is string conflict) return Fail(conflict);
+                int id = Players.Select(p => (int)p["id"]).DefaultIfEmpty().Max() + 1;
+                var newExtra = new JObject();
+                foreach (var field in ExtraDataFields) newExtra[field] = data[field] ?? "";
+                var newNick = guest && string.IsNullOrEmpty((string)data["nickname"]) ? "Invitado" + id : data["nickname"];
+                var newPlayer = new JObject
                 {
-                    ["id"] = id, ["nickname"] = guest && string.IsNullOrEmpty(S(r["nickname"])) ? "Invitado" + id : r["nickname"], ["email"] = r["email"],
-                    ["password"] = r["password"], ["tipo"] = r["tipo"], ["score"] = 0, ["monedas"] = 0, ["hidratacion"] = 100, ["energia"] = 100,
-                    ["salud"] = 100, ["inventory"] = new JArray(), ["eteam"] = null, ["pais"] = r["pais"], ["extraData"] = x.ToString(Formatting.None)
+                    ["id"] = id, ["nickname"] = newNick, ["email"] = data["email"], ["password"] = data["password"],
+                    ["tipo"] = data["tipo"], ["score"] = 0, ["monedas"] = 0, ["hidratacion"] = 100, ["energia"] = 100,
+                    ["salud"] = 100, ["inventory"] = new JArray(), ["eteam"] = null, ["pais"] = data["pais"],
+                    ["extraData"] = newExtra.ToString(Formatting.None)
                 };
-                Players.Add(p);
-                return R(true, "message", "Usuario creado", "player", Out(p));
+                Players.Add(newPlayer);
+                return Reply(true, "message", "Usuario creado", "player", WithoutPassword(newPlayer));
             case "rememberPassword":
-                var ok = By("email", r["email"]) != null;
-                return R(ok, "codigo", ok ? 200 : 404);
+                var known = PlayerBy("email", data["email"]) != null;
+                return Reply(known, "codigo", known ? 200 : 404);
             case "getUserInfo":
-                return R(true, "player", Out(Me()));
+                return Reply(true, "player", WithoutPassword(Sender()));
             case "updateAccount":
             case "updateProfileImage":
-                x = JObject.Parse(S(Me()["extraData"]) ?? "{}");
-                foreach (var f in r.Properties().Where(f => f.Name != "playerId" && f.Name != "id"))
+                var extra = JObject.Parse((string)Sender()["extraData"] ?? "{}");
+                foreach (var field in data.Properties().Where(f => f.Name != "playerId" && f.Name != "id"))
                 {
-                    if (Extra.Contains(f.Name)) x[f.Name] = f.Value;
-                    if (!Extra.Contains(f.Name) || who[f.Name] != null) who[f.Name] = f.Value;
+                    bool isExtra = ExtraDataFields.Contains(field.Name);
+                    if (isExtra) extra[field.Name] = field.Value;
+                    if (!isExtra || player[field.Name] != null) player[field.Name] = field.Value;
                 }
-                who["extraData"] = x.ToString(Formatting.None);
-                return R(true);
+                player["extraData"] = extra.ToString(Formatting.None);
+                return Reply(true);
             case "initPlayer":
             case "updatePlayerPosition":
-                p = P(r["id"]);
-                var m = Online.TryGetValue(sid, out o) ? o : Online[sid] = new JObject();
-                m["id"] = S(r["id"]);
-                foreach (var k in new[] { "nickname", "tipo", "latitud", "longitud" }) m[k] = k[0] == 'l' ? D(r[k]) : r[k] ?? m[k] ?? p?[k];
-                foreach (var s in Online.Keys.Where(s => s != sid)) Push(s, "updatePlayerPosition", new JObject { ["player"] = m });
-                if (ev == "initPlayer") Push(sid, "instantiatePlayers", new JObject { ["clients"] = new JArray(Online.Where(k => k.Key != sid).Select(k => k.Value)) });
-                return R(true);
+                var record = PlayerById(data["id"]);
+                var online = Online.TryGetValue(session, out var existing) ? existing : Online[session] = new JObject();
+                online["id"] = (string)data["id"];
+                foreach (var key in new[] { "nickname", "tipo", "latitud", "longitud" })
+                    online[key] = key[0] == 'l' ? ToDouble(data[key]) : data[key] ?? online[key] ?? record?[key];
+                foreach (var other in Online.Keys.Where(s => s != session))
+                    Push(other, "updatePlayerPosition", new JObject { ["player"] = online });
+                var others = Online.Where(o => o.Key != session).Select(o => o.Value);
+                if (eventName == "initPlayer")
+                    Push(session, "instantiatePlayers", new JObject { ["clients"] = new JArray(others) });
+                return Reply(true);
             case "updatePlayerStatus":
-                who = P(r["id"]);
-                foreach (var k in new[] { "salud", "hidratacion", "energia", "monedas", "score" })
-                    if (r[k] != null) Me()[k] = I(r[k]);
-                return R(true);
+                player = PlayerById(data["id"]);
+                foreach (var key in new[] { "salud", "hidratacion", "energia", "monedas", "score" })
+                    if (data[key] != null) Sender()[key] = ToInt(data[key]);
+                return Reply(true);
             case "logout":
             case "disconnect":
-                Leave(sid);
-                return R(true);
+                Leave(session);
+                return Reply(true);
             case "getRanking":
-                var key = new[] { "nickname", "pais", "eteam" }[I(r["type"])];
-                var rows = Players.Where(p => p[key]?.Type == JTokenType.String).GroupBy(p => S(p[key]))
-                    .Select(g => new JObject { ["nickname"] = g.Key, ["score"] = g.Sum(p => I(p["score"])), ["pais"] = key == "eteam" ? null : g.First()["pais"] })
-                    .OrderByDescending(o => (int)o["score"]).ToList();
-                return R(true, "ranking", new JArray(rows.Take(r["limit"] == null ? rows.Count : I(r["limit"]))),
-                    "posJugador", rows.FindIndex(o => S(o["nickname"]) == S(who?[key])));
+                var groupKey = new[] { "nickname", "pais", "eteam" }[ToInt(data["type"])];
+                var rows = Players.Where(p => p[groupKey]?.Type == JTokenType.String).GroupBy(p => (string)p[groupKey])
+                    .Select(g => new JObject
+                    {
+                        ["nickname"] = g.Key, ["score"] = g.Sum(p => ToInt(p["score"])),
+                        ["pais"] = groupKey == "eteam" ? null : g.First()["pais"]
+                    })
+                    .OrderByDescending(r => (int)r["score"]).ToList();
+                int limit = data["limit"] == null ? rows.Count : ToInt(data["limit"]);
+                var ownRow = rows.FindIndex(r => (string)r["nickname"] == (string)player?[groupKey]);
+                return Reply(true, "ranking", new JArray(rows.Take(limit)), "posJugador", ownRow);
             case "getItems":
-                return R(true, "items", Items);
+                return Reply(true, "items", Items);
             case "getMapItems":
-                return R(true, "items", new JArray(MapItems.Where(m => Km(D(r["latitud"]), D(r["longitud"]), (double)m["lat"], (double)m["lng"]) <= 1)));
+                return Reply(true, "items", new JArray(MapItems.Where(i => HaversineKm(ToDouble(data["latitud"]),
+                    ToDouble(data["longitud"]), (double)i["lat"], (double)i["lng"]) <= 1)));
             case "getQuestion":
-                var qs = Questions.Where(q => (int)q["itemId"] == I(r["itemId"])).ToList();
-                if (qs.Count == 0) return F("Sin preguntas");
-                var turn = I(r["playerId"]) + ":" + I(r["itemId"]);
+                var questions = Questions.Where(q => (int)q["itemId"] == ToInt(data["itemId"])).ToList();
+                if (questions.Count == 0) return Fail("Sin preguntas");
+                var turn = ToInt(data["playerId"]) + ":" + ToInt(data["itemId"]);
                 _turns[turn] = _turns.GetValueOrDefault(turn) + 1;
-                return R(true, "question", qs[(_turns[turn] - 1) % qs.Count]);
+                return Reply(true, "question", questions[(_turns[turn] - 1) % questions.Count]);
             case "setAnswer":
-                var qa = Questions.First(q => (int)q["id"] == I(r["questionId"]));
-                Answers.Add(new JObject { ["playerId"] = Me()["id"], ["questionId"] = qa["id"], ["correct"] = B(r["responseCorrect"]) });
-                return R(true);
+                var question = Questions.First(q => (int)q["id"] == ToInt(data["questionId"]));
+                Answers.Add(new JObject
+                {
+                    ["playerId"] = Sender()["id"], ["questionId"] = question["id"],
+                    ["correct"] = ToBool(data["responseCorrect"])
+                });
+                return Reply(true);
             case "pickUpItem":
             case "discardItem":
-                var mi = MapItems.FirstOrDefault(x => (int)x["id"] == I(r["id"]));
-                var pick = ev == "pickUpItem";
-                if (mi == null) return F("El item no está en el mapa");
-                if (pick) ((JArray)Me()["inventory"]).Add(mi["itemId"]);
-                mi.Remove();
-                return R(true, "message", pick ? "Item recogido" : "Item descartado");
+                var mapItem = MapItems.FirstOrDefault(i => (int)i["id"] == ToInt(data["id"]));
+                var pickUp = eventName == "pickUpItem";
+                if (mapItem == null) return Fail("El item no está en el mapa");
+                if (pickUp) ((JArray)Sender()["inventory"]).Add(mapItem["itemId"]);
+                mapItem.Remove();
+                return Reply(true, "message", pickUp ? "Item recogido" : "Item descartado");
             case "getMessages":
-                return R(true, "received", new JArray(Messages.Where(m => S(m["to"]) == S(Me()["nickname"])).Select(Received)), "sent", new JArray(Messages.Where(m => S(m["from"]) == nick)));
+                // Sender() stays in the filter: no messages, no error for an unknown sender.
+                var inbox = Messages.Where(m => (string)m["to"] == (string)Sender()["nickname"]);
+                var outbox = Messages.Where(m => (string)m["from"] == nick);
+                return Reply(true, "received", new JArray(inbox.Select(AsReceived)), "sent", new JArray(outbox));
             case "sendMessage":
-                var to = By("nickname", r["to"]) ?? throw new Exception("Destinatario no encontrado");
-                var mid = (Messages.Concat(Invitations).Select(m => I(m["id"])).DefaultIfEmpty().Max() + 1).ToString();
-                var msg = new JObject
+                var to = PlayerBy("nickname", data["to"]) ?? throw new Exception("Destinatario no encontrado");
+                var lastId = Messages.Concat(Invitations).Select(m => ToInt(m["id"])).DefaultIfEmpty().Max();
+                var messageId = (lastId + 1).ToString();
+                var sentAt = DateTime.UtcNow.ToString("u");
+                var message = new JObject
                 {
-                    ["id"] = mid, ["tempId"] = r["tempId"], ["from"] = Me()["nickname"], ["to"] = to["nickname"],
-                    ["message"] = new JObject { ["date"] = DateTime.UtcNow.ToString("u"), ["nickname"] = nick, ["text"] = r["text"] }, ["currentState"] = "Sent"
+                    ["id"] = messageId, ["tempId"] = data["tempId"],
+                    ["from"] = Sender()["nickname"], ["to"] = to["nickname"],
+                    ["message"] = new JObject { ["date"] = sentAt, ["nickname"] = nick, ["text"] = data["text"] },
+                    ["currentState"] = "Sent"
                 };
-                Messages.Add(msg);
-                foreach (var s in Online.Where(o => S(o.Value["id"]) == S(to["id"])).Select(o => o.Key))
-                    Push(s, "newMessage", new JObject { ["message"] = Received(msg) });
-                return R(true, "id", mid, "tempId", r["tempId"]);
+                Messages.Add(message);
+                foreach (var entry in Online.Where(o => (string)o.Value["id"] == (string)to["id"]))
+                    Push(entry.Key, "newMessage", new JObject { ["message"] = AsReceived(message) });
+                return Reply(true, "id", messageId, "tempId", data["tempId"]);
             case "readMessage":
-                mi = Messages.FirstOrDefault(x => S(x["id"]) == S(r["messageId"]) && S(x["to"]) == nick);
-                if (mi == null) return F("Mensaje no encontrado");
-                mi["currentState"] = "Read";
-                return R(true);
+                var toRead = Messages.FirstOrDefault(m =>
+                    (string)m["id"] == (string)data["messageId"] && (string)m["to"] == nick);
+                if (toRead == null) return Fail("Mensaje no encontrado");
+                toRead["currentState"] = "Read";
+                return Reply(true);
             case "getInvitations":
-                return R(true, "received", new JArray(Invitations.Where(x => Eq(x["email"], Me()["email"]))), "sent", new JArray(Invitations.Where(x => S(x["from"]) == nick)));
+                var received = Invitations.Where(i => SameText(i["email"], Sender()["email"]));
+                var sent = Invitations.Where(i => (string)i["from"] == nick);
+                return Reply(true, "received", new JArray(received), "sent", new JArray(sent));
             case "answerInvitation":
-                mi = Invitations.FirstOrDefault(x => S(x["id"]) == S(r["invitationId"]) && Eq(x["email"], Me()["email"]) && S(x["currentState"]) == "Pending");
-                if (mi == null) return F("Invitación no encontrada");
-                ok = B(r["accept"]);
-                mi["currentState"] = ok ? "Acepted" : "Rejected";
-                if (ok) who["eteam"] = By("nickname", mi["from"])?["eteam"];
-                return R(true);
+                var invitation = Invitations.FirstOrDefault(i => (string)i["id"] == (string)data["invitationId"]
+                    && SameText(i["email"], Sender()["email"]) && (string)i["currentState"] == "Pending");
+                if (invitation == null) return Fail("Invitación no encontrada");
+                var accept = ToBool(data["accept"]);
+                invitation["currentState"] = accept ? "Acepted" : "Rejected";
+                if (accept) player["eteam"] = PlayerBy("nickname", invitation["from"])?["eteam"];
+                return Reply(true);
             case "getFriends":
-                var team = S(Me()["eteam"]);
-                var talked = Messages.Where(m => S(m["from"]) == nick || S(m["to"]) == nick).SelectMany(m => new[] { S(m["from"]), S(m["to"]) }).ToList();
-                return R(true, "friends", new JArray(Players.Where(p => S(p["nickname"]) != nick && (team != null && S(p["eteam"]) == team || talked.Contains(S(p["nickname"]))))
-                    .Select(p => new JObject { ["id"] = p["id"], ["nickname"] = p["nickname"] })));
+                var team = (string)Sender()["eteam"];
+                var talkedWith = Messages.Where(m => (string)m["from"] == nick || (string)m["to"] == nick)
+                    .SelectMany(m => new[] { (string)m["from"], (string)m["to"] }).ToList();
+                var friends = Players.Where(p => (string)p["nickname"] != nick
+                    && ((team != null && (string)p["eteam"] == team) || talkedWith.Contains((string)p["nickname"])))
+                    .Select(p => new JObject { ["id"] = p["id"], ["nickname"] = p["nickname"] });
+                return Reply(true, "friends", new JArray(friends));
         }
-        return F("Evento desconocido: " + ev);
+        return Fail("Evento desconocido: " + eventName);
     }
 }

@@ -11,40 +11,43 @@ public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 public abstract class UnityEventBase
 {
-    internal List<Delegate> _l = new();
+    internal List<Delegate> _listeners = new();
 
-    public void RemoveAllListeners() => _l.Clear();
+    public void RemoveAllListeners() => _listeners.Clear();
 
-    internal UnityEventBase Clone(Dictionary<object, object> m)
+    internal UnityEventBase Clone(Dictionary<object, object> clones)
     {
-        var n = (UnityEventBase)Activator.CreateInstance(GetType(), true);
-        n._l = _l.Select(d => d.Target is Object o && m.TryGetValue(o, out var t) ? Delegate.CreateDelegate(d.GetType(), t, d.Method) : d).ToList();
-        return n;
+        var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
+        copy._listeners = _listeners.Select(listener =>
+            listener.Target is Object target && clones.TryGetValue(target, out var clone)
+                ? Delegate.CreateDelegate(listener.GetType(), clone, listener.Method)
+                : listener).ToList();
+        return copy;
     }
 
     internal void Fire<T>(Action<T> call) where T : Delegate
     {
-        foreach (T d in _l.ToArray()) Host.Safe(() => call(d));
+        foreach (T listener in _listeners.ToArray()) Host.RunSafely(() => call(listener));
     }
 }
 
 public class UnityEvent : UnityEventBase
 {
-    public void AddListener(UnityAction call) => _l.Add(call);
-    public void RemoveListener(UnityAction call) => _l.Remove(call);
+    public void AddListener(UnityAction call) => _listeners.Add(call);
+    public void RemoveListener(UnityAction call) => _listeners.Remove(call);
     public void Invoke() => Fire<UnityAction>(d => d());
 }
 
 public class UnityEvent<T0> : UnityEventBase
 {
-    public void AddListener(UnityAction<T0> call) => _l.Add(call);
-    public void RemoveListener(UnityAction<T0> call) => _l.Remove(call);
+    public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
+    public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
     public void Invoke(T0 arg0) => Fire<UnityAction<T0>>(d => d(arg0));
 }
 
 public class UnityEvent<T0, T1> : UnityEventBase
 {
-    public void AddListener(UnityAction<T0, T1> call) => _l.Add(call);
-    public void RemoveListener(UnityAction<T0, T1> call) => _l.Remove(call);
+    public void AddListener(UnityAction<T0, T1> call) => _listeners.Add(call);
+    public void RemoveListener(UnityAction<T0, T1> call) => _listeners.Remove(call);
     public void Invoke(T0 arg0, T1 arg1) => Fire<UnityAction<T0, T1>>(d => d(arg0, arg1));
 }

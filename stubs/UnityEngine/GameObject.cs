@@ -3,137 +3,146 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine;
 
 public sealed class GameObject : Object
 {
-    internal Transform _t;
-    internal List<Component> _comps = new();
-    internal bool _self = true, _ddol;
+    internal Transform _transform;
+    internal List<Component> _components = new();
+    internal bool _activeSelf = true, _dontDestroyOnLoad;
 
     public GameObject(string name = "New Game Object") : this(name, true) { }
 
-    internal GameObject(string name, bool root)
+    internal GameObject(string name, bool addToRoots)
     {
         _name = name;
-        _comps.Add(_t = new Transform { _go = this });
-        if (root) Host._roots.Add(this);
+        _transform = new Transform { _gameObject = this };
+        _components.Add(_transform);
+        if (addToRoots) Host._roots.Add(this);
     }
 
     public GameObject gameObject => this;
-    public Transform transform => _t;
-    public bool activeSelf => _self;
-    public bool activeInHierarchy => _self && !_dead && (_t._p is null || _t._p._go.activeInHierarchy);
+    public Transform transform => _transform;
+    public bool activeSelf => _activeSelf;
+
+    public bool activeInHierarchy =>
+        _activeSelf && !_destroyed && (_transform._parent is null || _transform._parent._gameObject.activeInHierarchy);
 
     public void SetActive(bool value)
     {
-        if (_self == value) return;
-        bool was = activeInHierarchy;
-        _self = value;
-        Host.Moved(this, was);
+        if (_activeSelf == value) return;
+        bool wasActive = activeInHierarchy;
+        _activeSelf = value;
+        Host.ActiveChanged(this, wasActive);
     }
 
-    public T GetComponent<T>() => _comps.OfType<T>().FirstOrDefault();
+    public T GetComponent<T>() => _components.OfType<T>().FirstOrDefault();
 
     public T GetComponentInChildren<T>()
     {
-        var c = GetComponent<T>();
-        foreach (var k in _t._kids)
-            if (c == null && k._go.activeSelf) c = k._go.GetComponentInChildren<T>();
-        return c;
+        var found = GetComponent<T>();
+        foreach (var child in _transform._children)
+            if (found == null && child._gameObject.activeSelf) found = child._gameObject.GetComponentInChildren<T>();
+        return found;
     }
 
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
-        includeInactive || activeInHierarchy ? [.. _comps.OfType<T>(), .. _t._kids.SelectMany(k => k._go.GetComponentsInChildren<T>(includeInactive))] : [];
+        includeInactive || activeInHierarchy
+            ? [.. _components.OfType<T>(),
+               .. _transform._children.SelectMany(child => child._gameObject.GetComponentsInChildren<T>(includeInactive))]
+            : [];
 
     public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
     public Component AddComponent(Type type)
     {
-        foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-            if (!_comps.Any(r.type.IsInstanceOfType)) AddComponent(r.type);
-        var c = (Component)Activator.CreateInstance(type, true);
-        c._go = this;
-        _comps.Add(c);
-        if (c is MonoBehaviour b) Host.Live(b);
-        return c;
+        foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+            if (!_components.Any(required.type.IsInstanceOfType)) AddComponent(required.type);
+        var component = (Component)Activator.CreateInstance(type, true);
+        component._gameObject = this;
+        _components.Add(component);
+        if (component is MonoBehaviour script) Host.EnableScript(script);
+        return component;
     }
 }
 
 public class Component : Object
 {
-    internal GameObject _go;
-    internal override Object N => _go;
-    public GameObject gameObject => _go;
-    public Transform transform => _go._t;
-    public T GetComponent<T>() => _go.GetComponent<T>();
-    public T GetComponentInChildren<T>() => _go.GetComponentInChildren<T>();
+    internal GameObject _gameObject;
+    internal override Object NameOwner => _gameObject;
+    public GameObject gameObject => _gameObject;
+    public Transform transform => _gameObject._transform;
+    public T GetComponent<T>() => _gameObject.GetComponent<T>();
+    public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
 }
 
 public class Transform : Component
 {
-    internal Transform _p;
-    internal List<Transform> _kids = new();
+    internal Transform _parent;
+    internal List<Transform> _children = new();
     public Vector3 localPosition;
 
     public Vector3 position
     {
-        get => _p is null ? localPosition : _p.position + localPosition;
-        set => localPosition = _p is null ? value : value - _p.position;
+        get => _parent is null ? localPosition : _parent.position + localPosition;
+        set => localPosition = _parent is null ? value : value - _parent.position;
     }
 
-    public Transform parent { get => _p; set => SetParent(value); }
-    public int childCount => _kids.Count;
-    public Transform GetChild(int index) => _kids[index];
+    public Transform parent { get => _parent; set => SetParent(value); }
+    public int childCount => _children.Count;
+    public Transform GetChild(int index) => _children[index];
 
     public void SetParent(Transform p)
     {
-        var w = position;
-        bool was = _go.activeInHierarchy;
-        Link(p);
-        position = w;
-        Host.Moved(_go, was);
+        var worldPosition = position;
+        bool wasActive = _gameObject.activeInHierarchy;
+        AttachTo(p);
+        position = worldPosition;
+        Host.ActiveChanged(_gameObject, wasActive);
     }
 
     public void SetAsFirstSibling()
     {
-        _p?._kids.Remove(this);
-        _p?._kids.Insert(0, this);
+        _parent?._children.Remove(this);
+        _parent?._children.Insert(0, this);
     }
 
     public Transform Find(string n)
     {
-        var t = this;
-        foreach (var s in n.Split('/')) t = t?._kids.FirstOrDefault(k => k.name == s);
-        return t;
+        var current = this;
+        foreach (var part in n.Split('/')) current = current?._children.FirstOrDefault(child => child.name == part);
+        return current;
     }
 
-    internal void Link(Transform p)
+    // Unlike SetParent: keeps the local position and sends no messages.
+    internal void AttachTo(Transform newParent)
     {
-        if (_p is null) Host._roots.Remove(_go);
-        else _p._kids.Remove(this);
-        if ((_p = p) is null) Host._roots.Add(_go);
-        else p._kids.Add(this);
+        if (_parent is null) Host._roots.Remove(_gameObject);
+        else _parent._children.Remove(this);
+        _parent = newParent;
+        if (newParent is null) Host._roots.Add(_gameObject);
+        else newParent._children.Add(this);
     }
 }
 
 public class Behaviour : Component
 {
-    [SerializeField] internal bool _en = true;
-    public bool isActiveAndEnabled => _en && _go.activeInHierarchy;
+    [SerializeField] internal bool _enabled = true;
+    public bool isActiveAndEnabled => _enabled && _gameObject.activeInHierarchy;
 
     public bool enabled
     {
-        get => _en;
+        get => _enabled;
         set
         {
-            if (_en == value) return;
-            _en = value;
-            if (this is MonoBehaviour b)
+            if (_enabled == value) return;
+            _enabled = value;
+            if (this is MonoBehaviour script)
             {
-                if (value) Host.Live(b);
-                else Host.Off(b);
+                if (value) Host.EnableScript(script);
+                else Host.DisableScript(script);
             }
         }
     }
@@ -141,27 +150,28 @@ public class Behaviour : Component
 
 public class MonoBehaviour : Behaviour
 {
-    internal bool _awake, _on, _started;
-    internal List<Coroutine> _co = new();
+    internal bool _awakeCalled, _onEnableCalled, _startCalled;
+    internal List<Coroutine> _coroutines = new();
 
     public static void print(object message) => Debug.Log(message);
 
     public Coroutine StartCoroutine(IEnumerator routine)
     {
-        var c = new Coroutine();
-        c._s.Push(routine);
-        if (c.Run()) _co.Add(c);
-        return c;
+        var coroutine = new Coroutine();
+        coroutine._stack.Push(routine);
+        if (coroutine.Advance()) _coroutines.Add(coroutine);
+        return coroutine;
     }
 
-    public void StopAllCoroutines() => _co.Clear();
+    public void StopAllCoroutines() => _coroutines.Clear();
 
-    public void Invoke(string methodName, float time) => StartCoroutine(Later(methodName, time));
+    public void Invoke(string methodName, float time) => StartCoroutine(InvokeLater(methodName, time));
 
-    IEnumerator Later(string n, float t)
+    IEnumerator InvokeLater(string methodName, float delay)
     {
-        yield return new WaitForSeconds(t);
-        GetType().GetMethod(n, (System.Reflection.BindingFlags)52).Invoke(this, null);
+        yield return new WaitForSeconds(delay);
+        var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        GetType().GetMethod(methodName, flags).Invoke(this, null);
     }
 }
 
@@ -169,34 +179,37 @@ public class YieldInstruction;
 
 public sealed class WaitForSeconds(float seconds) : YieldInstruction
 {
-    internal float _d = seconds, _t;
+    internal float _duration = seconds, _resumeTime;
 }
 
 public sealed class Coroutine : YieldInstruction
 {
-    internal Stack<IEnumerator> _s = new();
-    internal object _w;
+    internal Stack<IEnumerator> _stack = new();
+    internal object _waitingFor;
     internal bool _done;
-    internal int _f;
+    internal int _lastRunFrame;
 
-    internal bool Run()
+    // Runs to the next yield that waits; false once finished.
+    internal bool Advance()
     {
-        _f = Host._frame;
+        _lastRunFrame = Host._frameCount;
         try
         {
-            if (_w is WaitForSeconds w && Time.time < w._t || _w is Coroutine o && !o._done) return true;
-            while (_s.Count > 0)
+            bool stillWaiting = _waitingFor is WaitForSeconds wait && Time.time < wait._resumeTime
+                || _waitingFor is Coroutine awaited && !awaited._done;
+            if (stillWaiting) return true;
+            while (_stack.Count > 0)
             {
-                if (!_s.Peek().MoveNext())
+                if (!_stack.Peek().MoveNext())
                 {
-                    _s.Pop();
+                    _stack.Pop();
                     continue;
                 }
-                _w = _s.Peek().Current;
-                if (_w is IEnumerator n) _s.Push(n);
-                else if (!(_w is Coroutine c && c._done))
+                _waitingFor = _stack.Peek().Current;
+                if (_waitingFor is IEnumerator nested) _stack.Push(nested);
+                else if (!(_waitingFor is Coroutine other && other._done))
                 {
-                    if (_w is WaitForSeconds ws) ws._t = Time.time + ws._d;
+                    if (_waitingFor is WaitForSeconds newWait) newWait._resumeTime = Time.time + newWait._duration;
                     return true;
                 }
             }
@@ -205,7 +218,8 @@ public sealed class Coroutine : YieldInstruction
         {
             Debug.LogError(e);
         }
-        return !(_done = true);
+        _done = true;
+        return false;
     }
 }
 

@@ -11,28 +11,31 @@ public class Texture : Object
 
 public class Texture2D : Texture
 {
-    Color[] _px;
+    Color[] _pixels;
 
     public Texture2D(int width, int height) => Init(width, height);
 
-    void Init(int w, int h) => (width, height, _px) = (w, h, new Color[w * h]);
-    int I(int x, int y) => Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1);
-    public Color GetPixel(int x, int y) => _px[I(x, y)];
-    public void SetPixel(int x, int y, Color color) => _px[I(x, y)] = color;
-    public Color[] GetPixels() => (Color[])_px.Clone();
-    public void SetPixels(Color[] colors) => _px = (Color[])colors.Clone();
+    void Init(int w, int h) => (width, height, _pixels) = (w, h, new Color[w * h]);
+
+    // Rows are stored bottom-up, as in Unity.
+    int PixelIndex(int x, int y) => Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1);
+
+    public Color GetPixel(int x, int y) => _pixels[PixelIndex(x, y)];
+    public void SetPixel(int x, int y, Color color) => _pixels[PixelIndex(x, y)] = color;
+    public Color[] GetPixels() => (Color[])_pixels.Clone();
+    public void SetPixels(Color[] colors) => _pixels = (Color[])colors.Clone();
     public void Apply() { }
 
     public bool LoadImage(byte[] data)
     {
         try
         {
-            var p = Png.Open(data);
-            Init(p.Width, p.Height);
-            for (int i = 0; i < _px.Length; i++)
+            var png = Png.Open(data);
+            Init(png.Width, png.Height);
+            for (int i = 0; i < _pixels.Length; i++)
             {
-                var q = p.GetPixel(i % width, height - 1 - i / width);
-                _px[i] = new Color(q.R / 255f, q.G / 255f, q.B / 255f, q.A / 255f);
+                var pixel = png.GetPixel(i % width, height - 1 - i / width);
+                _pixels[i] = new Color(pixel.R / 255f, pixel.G / 255f, pixel.B / 255f, pixel.A / 255f);
             }
             return true;
         }
@@ -44,16 +47,17 @@ public class Texture2D : Texture
 
     public byte[] EncodeToPNG()
     {
-        var b = PngBuilder.Create(width, height, true);
-        for (int i = 0; i < _px.Length; i++)
+        var builder = PngBuilder.Create(width, height, true);
+        for (int i = 0; i < _pixels.Length; i++)
         {
-            var c = _px[i];
-            b.SetPixel(new Pixel(B(c.r), B(c.g), B(c.b), B(c.a), false), i % width, height - 1 - i / width);
+            var color = _pixels[i];
+            var pixel = new Pixel(ToByte(color.r), ToByte(color.g), ToByte(color.b), ToByte(color.a), false);
+            builder.SetPixel(pixel, i % width, height - 1 - i / width);
         }
-        return b.Save();
+        return builder.Save();
     }
 
-    static byte B(float v) => (byte)Mathf.RoundToInt(Mathf.Clamp01(v) * 255);
+    static byte ToByte(float channel) => (byte)Mathf.RoundToInt(Mathf.Clamp01(channel) * 255);
 }
 
 public class Sprite : Object
@@ -92,12 +96,12 @@ public class Renderer : Component
 
 public class Animator : Behaviour
 {
-    void L(string s) => Debug.Log("Animator " + name + ": " + s);
-    public void SetTrigger(string name) => L("SetTrigger " + name);
-    public void SetBool(string name, bool value) => L("SetBool " + name + " " + value);
-    public void SetInteger(string name, int value) => L("SetInteger " + name + " " + value);
-    public void SetFloat(string name, float value) => L("SetFloat " + name + " " + value);
-    public void Play(string stateName) => L("Play " + stateName);
+    void Log(string call) => Debug.Log("Animator " + name + ": " + call);
+    public void SetTrigger(string name) => Log("SetTrigger " + name);
+    public void SetBool(string name, bool value) => Log("SetBool " + name + " " + value);
+    public void SetInteger(string name, int value) => Log("SetInteger " + name + " " + value);
+    public void SetFloat(string name, float value) => Log("SetFloat " + name + " " + value);
+    public void Play(string stateName) => Log("Play " + stateName);
 }
 
 public class Animation : Behaviour

@@ -12,124 +12,165 @@ public static class Host
     public static Action<string> SceneBuilder;
     public static bool QuitRequested;
     internal static List<GameObject> _roots = new();
-    internal static bool _building;
-    internal static int _frame;
-    internal static string _load;
-    static GameObject _holder;
-    static HashSet<(SphereCollider, SphereCollider)> _touch = new();
-    static Dictionary<(Type, string), MethodInfo> _m = new();
+    internal static bool _buildingScene;
+    internal static int _frameCount;
+    internal static string _sceneToLoad;
+    static GameObject _prefabHolder;
+    static HashSet<(SphereCollider, SphereCollider)> _touching = new();
+    static Dictionary<(Type, string), MethodInfo> _methodCache = new();
 
-    public static List<GameObject> Roots() => _roots.Where(g => !g._ddol).Concat(_roots.Where(g => g._ddol)).ToList();
-    static IEnumerable<GameObject> Tree(GameObject g) => g.activeInHierarchy ? g._t._kids.SelectMany(k => Tree(k._go)).Prepend(g) : [];
-    internal static List<GameObject> Active() => Roots().SelectMany(Tree).ToList();
-    static List<MonoBehaviour> Mb(GameObject g) => g._comps.OfType<MonoBehaviour>().ToList();
-    static List<MonoBehaviour> All() => Active().SelectMany(Mb).ToList();
+    internal const BindingFlags DeclaredMembers =
+        BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    public static List<GameObject> Roots() =>
+        _roots.Where(root => !root._dontDestroyOnLoad).Concat(_roots.Where(root => root._dontDestroyOnLoad)).ToList();
+
+    static IEnumerable<GameObject> ActiveSubtree(GameObject root) =>
+        root.activeInHierarchy
+            ? root._transform._children.SelectMany(child => ActiveSubtree(child._gameObject)).Prepend(root)
+            : [];
+
+    internal static List<GameObject> ActiveObjects() => Roots().SelectMany(ActiveSubtree).ToList();
+    static List<MonoBehaviour> Scripts(GameObject target) => target._components.OfType<MonoBehaviour>().ToList();
+    static List<MonoBehaviour> ActiveScripts() => ActiveObjects().SelectMany(Scripts).ToList();
 
     public static void Step(float dt)
     {
-        _frame++;
+        _frameCount++;
         Time.time += dt;
         Time.deltaTime = Time.unscaledDeltaTime = dt;
-        if (_load != null) SceneManager.Load();
-        foreach (var b in All()) if (b._on && !b._started && (b._started = true)) Call(b, "Start");
-        foreach (var b in All()) if (b._on && b._started) Call(b, "Update");
-        foreach (var b in All())
-            foreach (var c in b._co.ToArray())
-                if (b._go.activeInHierarchy && c._f != _frame && !c.Run()) b._co.Remove(c);
-        var s = Active().SelectMany(g => g._comps).OfType<SphereCollider>().ToList();
-        var now = new HashSet<(SphereCollider, SphereCollider)>();
-        for (int i = 0; i < s.Count; i++)
-            for (int j = i + 1; j < s.Count; j++)
+        if (_sceneToLoad != null) SceneManager.LoadPendingScene();
+        foreach (var script in ActiveScripts())
+            if (script._onEnableCalled && !script._startCalled)
             {
-                var (a, b) = (s[i], s[j]);
-                if (!(Body(a) || Body(b)) || Vector3.Distance(a.transform.position, b.transform.position) > a.radius + b.radius || !now.Add((a, b)) || _touch.Contains((a, b))) continue;
-                foreach (var x in Mb(a._go)) Call(x, "OnTriggerEnter", b);
-                foreach (var x in Mb(b._go)) Call(x, "OnTriggerEnter", a);
+                script._startCalled = true;
+                Call(script, "Start");
             }
-        _touch = now;
+        foreach (var script in ActiveScripts())
+            if (script._onEnableCalled && script._startCalled) Call(script, "Update");
+        // Coroutines started during this frame have already run in it.
+        foreach (var script in ActiveScripts())
+            foreach (var coroutine in script._coroutines.ToArray())
+                if (script._gameObject.activeInHierarchy && coroutine._lastRunFrame != _frameCount && !coroutine.Advance())
+                    script._coroutines.Remove(coroutine);
+        SendTriggerEnters();
         GUI.Labels.Clear();
-        foreach (var b in All()) if (b._on) Call(b, "OnGUI");
-        if (_load != null) SceneManager.Load();
+        foreach (var script in ActiveScripts()) if (script._onEnableCalled) Call(script, "OnGUI");
+        if (_sceneToLoad != null) SceneManager.LoadPendingScene();
     }
 
-    static bool Body(Component c)
+    static void SendTriggerEnters()
     {
-        for (var t = c.transform; t != null; t = t._p) if (t.GetComponent<Rigidbody>() != null) return true;
+        var colliders = ActiveObjects().SelectMany(gameObject => gameObject._components).OfType<SphereCollider>().ToList();
+        var touching = new HashSet<(SphereCollider, SphereCollider)>();
+        for (int i = 0; i < colliders.Count; i++)
+            for (int j = i + 1; j < colliders.Count; j++)
+            {
+                var (a, b) = (colliders[i], colliders[j]);
+                if (!(HasRigidbody(a) || HasRigidbody(b))) continue;
+                if (Vector3.Distance(a.transform.position, b.transform.position) > a.radius + b.radius) continue;
+                if (!touching.Add((a, b)) || _touching.Contains((a, b))) continue;
+                foreach (var script in Scripts(a._gameObject)) Call(script, "OnTriggerEnter", b);
+                foreach (var script in Scripts(b._gameObject)) Call(script, "OnTriggerEnter", a);
+            }
+        _touching = touching;
+    }
+
+    static bool HasRigidbody(Component component)
+    {
+        for (var transform = component.transform; transform != null; transform = transform._parent)
+            if (transform.GetComponent<Rigidbody>() != null) return true;
         return false;
     }
 
     public static void Quit()
     {
         QuitRequested = true;
-        foreach (var (n, a) in new[] { ("OnApplicationFocus", false), ("OnApplicationPause", true), ("OnApplicationQuit", true) })
-            foreach (var b in All()) if (b._on) Call(b, n, a);
-        foreach (var g in Roots()) Object.Destroy(g);
+        var messages = new[] { ("OnApplicationFocus", false), ("OnApplicationPause", true), ("OnApplicationQuit", true) };
+        foreach (var (message, argument) in messages)
+            foreach (var script in ActiveScripts()) if (script._onEnableCalled) Call(script, message, argument);
+        foreach (var root in Roots()) Object.Destroy(root);
     }
 
     public static void Tap(GameObject g)
     {
-        if (g.activeInHierarchy) foreach (var b in Mb(g)) Call(b, "OnMouseDown");
+        if (g.activeInHierarchy) foreach (var script in Scripts(g)) Call(script, "OnMouseDown");
     }
 
+    // Keeps a prefab under an inactive holder: it stays activeSelf but never runs.
     public static void Prefab(GameObject g)
     {
-        g._t.SetParent((_holder ??= new GameObject("Prefabs", false) { _self = false })._t);
-        g._self = true;
+        _prefabHolder ??= new GameObject("Prefabs", false) { _activeSelf = false };
+        g._transform.SetParent(_prefabHolder._transform);
+        g._activeSelf = true;
     }
 
-    internal static void Moved(GameObject g, bool was)
+    internal static void ActiveChanged(GameObject target, bool wasActive)
     {
-        if (was == g.activeInHierarchy) return;
-        if (was) Sleep(g);
-        else Wake(g);
+        if (wasActive == target.activeInHierarchy) return;
+        if (wasActive) DeactivateHierarchy(target);
+        else ActivateHierarchy(target);
     }
 
-    internal static void Wake(GameObject g)
+    internal static void ActivateHierarchy(GameObject target)
     {
-        if (_building || !g.activeInHierarchy) return;
-        foreach (var b in Mb(g)) Live(b);
-        foreach (var k in g._t._kids.ToList()) Wake(k._go);
+        if (_buildingScene || !target.activeInHierarchy) return;
+        foreach (var script in Scripts(target)) EnableScript(script);
+        foreach (var child in target._transform._children.ToList()) ActivateHierarchy(child._gameObject);
     }
 
-    static void Sleep(GameObject g)
+    static void DeactivateHierarchy(GameObject target)
     {
-        foreach (var b in Mb(g))
+        foreach (var script in Scripts(target))
         {
-            Off(b);
-            b._co.Clear();
+            DisableScript(script);
+            script._coroutines.Clear();
         }
-        foreach (var k in g._t._kids.ToList()) Sleep(k._go);
+        foreach (var child in target._transform._children.ToList()) DeactivateHierarchy(child._gameObject);
     }
 
-    internal static void Live(MonoBehaviour b)
+    // Awake once; then OnEnable, unless Awake disabled or destroyed it.
+    internal static void EnableScript(MonoBehaviour script)
     {
-        if (_building || b._dead || !b._go.activeInHierarchy) return;
-        if (!b._awake && (b._awake = true)) Call(b, "Awake");
-        if (b._en && !b._on && !b._dead && b._go.activeInHierarchy && (b._on = true)) Call(b, "OnEnable");
-    }
-
-    internal static void Off(MonoBehaviour b)
-    {
-        if (b._on && !(b._on = false)) Call(b, "OnDisable");
-    }
-
-    internal static void Call(MonoBehaviour b, string n, object a = null)
-    {
-        var t = b.GetType();
-        if (!_m.TryGetValue((t, n), out var m))
+        if (_buildingScene || script._destroyed || !script._gameObject.activeInHierarchy) return;
+        if (!script._awakeCalled)
         {
-            for (var u = t; m == null && u != typeof(MonoBehaviour); u = u.BaseType)
-                m = u.GetMethods((BindingFlags)54).FirstOrDefault(x => x.Name == n);
-            _m[(t, n)] = m;
+            script._awakeCalled = true;
+            Call(script, "Awake");
         }
-        if (m != null) Safe(() => m.Invoke(b, m.GetParameters().Length > 0 ? [a] : null));
+        if (script._enabled && !script._onEnableCalled && !script._destroyed && script._gameObject.activeInHierarchy)
+        {
+            script._onEnableCalled = true;
+            Call(script, "OnEnable");
+        }
     }
 
-    internal static void Safe(Action a)
+    internal static void DisableScript(MonoBehaviour script)
+    {
+        if (!script._onEnableCalled) return;
+        script._onEnableCalled = false;
+        Call(script, "OnDisable");
+    }
+
+    // Of any visibility, in the script's own classes (not MonoBehaviour's).
+    internal static void Call(MonoBehaviour script, string message, object argument = null)
+    {
+        var type = script.GetType();
+        if (!_methodCache.TryGetValue((type, message), out var method))
+        {
+            for (var current = type; method == null && current != typeof(MonoBehaviour); current = current.BaseType)
+                method = current.GetMethods(DeclaredMembers).FirstOrDefault(candidate => candidate.Name == message);
+            _methodCache[(type, message)] = method;
+        }
+        if (method != null) RunSafely(() => method.Invoke(script, method.GetParameters().Length > 0 ? [argument] : null));
+    }
+
+    // Logs an exception instead of passing it on, as Unity does.
+    internal static void RunSafely(Action action)
     {
         try
         {
-            a();
+            action();
         }
         catch (Exception e)
         {

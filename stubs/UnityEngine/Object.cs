@@ -11,120 +11,131 @@ namespace UnityEngine;
 public class Object
 {
     internal string _name;
-    internal bool _dead;
+    internal bool _destroyed;
 
-    internal virtual Object N => this;
-    public string name { get => N._name; set => N._name = value; }
+    // A component shows its GameObject's name.
+    internal virtual Object NameOwner => this;
+    public string name { get => NameOwner._name; set => NameOwner._name = value; }
 
-    public static bool operator ==(Object a, Object b) => a is null || a._dead ? b is null || b._dead : ReferenceEquals(a, b);
+    public static bool operator ==(Object a, Object b) =>
+        a is null || a._destroyed ? b is null || b._destroyed : ReferenceEquals(a, b);
     public static bool operator !=(Object a, Object b) => !(a == b);
-    public static implicit operator bool(Object o) => !(o is null) && !o._dead;
+    public static implicit operator bool(Object o) => !(o is null) && !o._destroyed;
     public override bool Equals(object o) => ReferenceEquals(this, o);
     public override int GetHashCode() => base.GetHashCode();
 
     public static T Instantiate<T>(T original, Transform parent = null) where T : Object => Clone(original, parent, null);
-    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object => Clone(original, parent, position);
 
-    static T Clone<T>(T o, Transform p, Vector3? pos) where T : Object
+    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object =>
+        Clone(original, parent, position);
+
+    static T Clone<T>(T original, Transform parent, Vector3? position) where T : Object
     {
-        var g = o as GameObject ?? (o as Component)?.gameObject;
-        if (g is null) return (T)o.MemberwiseClone();
-        var m = new Dictionary<object, object>();
-        var n = Copy(g, m);
-        n._name += "(Clone)";
-        foreach (var kv in m)
+        var sourceRoot = original as GameObject ?? (original as Component)?.gameObject;
+        if (sourceRoot is null) return (T)original.MemberwiseClone();
+        var clones = new Dictionary<object, object>();
+        var copyRoot = CopyHierarchy(sourceRoot, clones);
+        copyRoot._name += "(Clone)";
+        foreach (var pair in clones)
         {
-            if (!(kv.Key is Component c) || c is Transform) continue;
-            for (var t = c.GetType(); t != typeof(Component); t = t.BaseType)
-                foreach (var f in t.GetFields((BindingFlags)54))
-                    if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !typeof(Delegate).IsAssignableFrom(f.FieldType) && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
-                        f.SetValue(kv.Value, Map(f.GetValue(c), m));
+            if (!(pair.Key is Component source) || source is Transform) continue;
+            for (var type = source.GetType(); type != typeof(Component); type = type.BaseType)
+                foreach (var field in type.GetFields(Host.DeclaredMembers))
+                    if (IsCopiedField(field)) field.SetValue(pair.Value, MapToClones(field.GetValue(source), clones));
         }
-        n._t.Link(p);
-        if (pos != null) n._t.position = pos.Value;
-        Host.Wake(n);
-        return (T)m[o];
+        copyRoot._transform.AttachTo(parent);
+        if (position != null) copyRoot._transform.position = position.Value;
+        Host.ActivateHierarchy(copyRoot);
+        return (T)clones[original];
     }
 
-    static GameObject Copy(GameObject g, Dictionary<object, object> m)
+    static bool IsCopiedField(FieldInfo field) =>
+        !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute))
+        && !typeof(Delegate).IsAssignableFrom(field.FieldType)
+        && (field.IsPublic || field.IsDefined(typeof(SerializeField)));
+
+    // Component fields are filled in later, by Clone.
+    static GameObject CopyHierarchy(GameObject source, Dictionary<object, object> clones)
     {
-        var n = new GameObject(g._name, false) { _self = g._self };
-        m[g] = n;
-        m[g._t] = n._t;
-        n._t.localPosition = g._t.localPosition;
-        foreach (var c in g._comps)
+        var copy = new GameObject(source._name, false) { _activeSelf = source._activeSelf };
+        clones[source] = copy;
+        clones[source._transform] = copy._transform;
+        copy._transform.localPosition = source._transform.localPosition;
+        foreach (var component in source._components)
         {
-            if (c is Transform) continue;
-            var k = (Component)Activator.CreateInstance(c.GetType(), true);
-            k._go = n;
-            n._comps.Add(k);
-            m[c] = k;
+            if (component is Transform) continue;
+            var componentCopy = (Component)Activator.CreateInstance(component.GetType(), true);
+            componentCopy._gameObject = copy;
+            copy._components.Add(componentCopy);
+            clones[component] = componentCopy;
         }
-        foreach (var t in g._t._kids)
+        foreach (var child in source._transform._children)
         {
-            var k = Copy(t._go, m)._t;
-            k._p = n._t;
-            n._t._kids.Add(k);
+            var childCopy = CopyHierarchy(child._gameObject, clones)._transform;
+            childCopy._parent = copy._transform;
+            copy._transform._children.Add(childCopy);
         }
-        return n;
+        return copy;
     }
 
-    internal static object Map(object v, Dictionary<object, object> m)
+    internal static object MapToClones(object value, Dictionary<object, object> clones)
     {
-        if (v is Object o) return m.TryGetValue(o, out var r) ? r : v;
-        if (v is UnityEventBase e) return e.Clone(m);
-        if (v is Array a)
+        if (value is Object obj) return clones.TryGetValue(obj, out var clone) ? clone : value;
+        if (value is UnityEventBase unityEvent) return unityEvent.Clone(clones);
+        if (value is Array array)
         {
-            var n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-            for (int i = 0; i < a.Length; i++) n.SetValue(Map(a.GetValue(i), m), i);
-            return n;
+            var copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
+            for (int i = 0; i < array.Length; i++) copy.SetValue(MapToClones(array.GetValue(i), clones), i);
+            return copy;
         }
-        if (v is IList l)
+        if (value is IList list)
         {
-            var n = (IList)Activator.CreateInstance(v.GetType());
-            foreach (var x in l) n.Add(Map(x, m));
-            return n;
+            var copy = (IList)Activator.CreateInstance(value.GetType());
+            foreach (var item in list) copy.Add(MapToClones(item, clones));
+            return copy;
         }
-        return v;
+        return value;
     }
 
     public static void Destroy(Object o)
     {
         if (!o) return;
-        if (o is GameObject g)
+        if (o is GameObject gameObject)
         {
-            Kill(g);
-            g._t.Link(null);
-            Host._roots.Remove(g);
+            DestroyHierarchy(gameObject);
+            gameObject._transform.AttachTo(null);
+            Host._roots.Remove(gameObject);
         }
-        else if (o is Component c)
+        else if (o is Component component)
         {
-            KillC(c);
-            c._go._comps.Remove(c);
+            DestroyComponent(component);
+            component._gameObject._components.Remove(component);
         }
-        o._dead = true;
+        o._destroyed = true;
     }
 
-    static void Kill(GameObject g)
+    static void DestroyHierarchy(GameObject root)
     {
-        foreach (var c in g._comps.ToArray()) KillC(c);
-        foreach (var k in g._t._kids.ToArray()) Kill(k._go);
-        g._dead = true;
+        foreach (var component in root._components.ToArray()) DestroyComponent(component);
+        foreach (var child in root._transform._children.ToArray()) DestroyHierarchy(child._gameObject);
+        root._destroyed = true;
     }
 
-    static void KillC(Component c)
+    static void DestroyComponent(Component component)
     {
-        if (c is MonoBehaviour b)
+        if (component is MonoBehaviour script)
         {
-            Host.Off(b);
-            b._co.Clear();
-            if (b._awake) Host.Call(b, "OnDestroy");
+            Host.DisableScript(script);
+            script._coroutines.Clear();
+            if (script._awakeCalled) Host.Call(script, "OnDestroy");
         }
-        c._dead = true;
+        component._destroyed = true;
     }
 
-    public static void DontDestroyOnLoad(Object o) => ((o as Component)?.gameObject ?? (GameObject)o)._ddol = true;
+    public static void DontDestroyOnLoad(Object o) => ((o as Component)?.gameObject ?? (GameObject)o)._dontDestroyOnLoad = true;
 
     public static T FindObjectOfType<T>() => FindObjectsOfType<T>().FirstOrDefault();
-    public static T[] FindObjectsOfType<T>() => Host.Active().SelectMany(g => g._comps).OfType<T>().ToArray();
+
+    public static T[] FindObjectsOfType<T>() =>
+        Host.ActiveObjects().SelectMany(gameObject => gameObject._components).OfType<T>().ToArray();
 }

@@ -20,29 +20,30 @@ public static class SceneManager
     public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
     public static event UnityAction<Scene> sceneUnloaded;
 
-    public static void LoadScene(string sceneName) => Host._load = sceneName;
+    public static void LoadScene(string sceneName) => Host._sceneToLoad = sceneName;
     public static Scene GetActiveScene() => _scene;
 
-    internal static void Load()
+    internal static void LoadPendingScene()
     {
-        var n = Host._load;
-        Host._load = null;
-        foreach (var g in Host._roots.ToArray()) if (!g._ddol) Object.Destroy(g);
+        var sceneName = Host._sceneToLoad;
+        Host._sceneToLoad = null;
+        foreach (var root in Host._roots.ToArray()) if (!root._dontDestroyOnLoad) Object.Destroy(root);
         var old = _scene;
         if (old.name != null && sceneUnloaded != null)
-            foreach (UnityAction<Scene> d in sceneUnloaded.GetInvocationList()) Host.Safe(() => d(old));
-        _scene = new Scene { name = n };
-        Host._building = true;
+            foreach (UnityAction<Scene> handler in sceneUnloaded.GetInvocationList()) Host.RunSafely(() => handler(old));
+        _scene = new Scene { name = sceneName };
+        Host._buildingScene = true;
         try
         {
-            Host.SceneBuilder?.Invoke(n);
+            Host.SceneBuilder?.Invoke(sceneName);
         }
         finally
         {
-            Host._building = false;
+            Host._buildingScene = false;
         }
-        foreach (var g in Host._roots.ToArray()) Host.Wake(g);
+        foreach (var root in Host._roots.ToArray()) Host.ActivateHierarchy(root);
         if (sceneLoaded != null)
-            foreach (UnityAction<Scene, LoadSceneMode> d in sceneLoaded.GetInvocationList()) Host.Safe(() => d(_scene, LoadSceneMode.Single));
+            foreach (UnityAction<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
+                Host.RunSafely(() => handler(_scene, LoadSceneMode.Single));
     }
 }

@@ -41,41 +41,51 @@ public static class Application
 public static class PlayerPrefs
 {
     static string _folder = Directory.GetCurrentDirectory();
-    static Dictionary<string, object> _d;
+    static Dictionary<string, object> _values;
 
-    public static string Folder { get => _folder; set { _folder = value; _d = null; } }
+    public static string Folder { get => _folder; set { _folder = value; _values = null; } }
 
-    static string F => Path.Combine(_folder, "prefs.json");
-    static Dictionary<string, object> D => _d ??= File.Exists(F) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(F)) : new();
+    static string FilePath => Path.Combine(_folder, "prefs.json");
 
-    static void Set(string k, object v)
+    static Dictionary<string, object> Values => _values ??= File.Exists(FilePath)
+        ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath))
+        : new();
+
+    static void SetValue(string key, object value)
     {
-        D[k] = v;
+        Values[key] = value;
         Save();
     }
 
     public static void Save()
     {
         Directory.CreateDirectory(_folder);
-        File.WriteAllText(F, JsonConvert.SerializeObject(D));
+        File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
     }
 
-    public static void SetString(string key, string value) => Set(key, value);
-    public static void SetInt(string key, int value) => Set(key, value);
-    public static void SetFloat(string key, float value) => Set(key, value);
-    public static string GetString(string key, string defaultValue = "") => D.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-    public static int GetInt(string key, int defaultValue = 0) => D.TryGetValue(key, out var v) && !(v is string) ? Convert.ToInt32(v) : defaultValue;
-    public static float GetFloat(string key, float defaultValue = 0) => D.TryGetValue(key, out var v) && !(v is string) ? Convert.ToSingle(v) : defaultValue;
-    public static bool HasKey(string key) => D.ContainsKey(key);
+    public static void SetString(string key, string value) => SetValue(key, value);
+    public static void SetInt(string key, int value) => SetValue(key, value);
+    public static void SetFloat(string key, float value) => SetValue(key, value);
+
+    public static string GetString(string key, string defaultValue = "") =>
+        Values.TryGetValue(key, out var value) && value is string text ? text : defaultValue;
+
+    public static int GetInt(string key, int defaultValue = 0) =>
+        Values.TryGetValue(key, out var value) && !(value is string) ? Convert.ToInt32(value) : defaultValue;
+
+    public static float GetFloat(string key, float defaultValue = 0) =>
+        Values.TryGetValue(key, out var value) && !(value is string) ? Convert.ToSingle(value) : defaultValue;
+
+    public static bool HasKey(string key) => Values.ContainsKey(key);
 
     public static void DeleteKey(string key)
     {
-        if (D.Remove(key)) Save();
+        if (Values.Remove(key)) Save();
     }
 
     public static void DeleteAll()
     {
-        D.Clear();
+        Values.Clear();
         Save();
     }
 }
@@ -86,10 +96,10 @@ public static class Resources
 
     public static Object Load(string path, Type systemTypeInstance)
     {
-        foreach (var e in new[] { ".json", ".xml", ".txt" })
+        foreach (var extension in new[] { ".json", ".xml", ".txt" })
         {
-            var f = Path.Combine(AppContext.BaseDirectory, "Resources", path + e);
-            if (File.Exists(f)) return new TextAsset(File.ReadAllText(f)) { name = Path.GetFileName(path) };
+            var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + extension);
+            if (File.Exists(file)) return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
         }
         return null;
     }
@@ -108,19 +118,24 @@ public struct LocationInfo
 
 public class LocationService
 {
-    bool _on;
+    bool _started;
     public bool isEnabledByUser = true;
     public LocationInfo lastData;
-    public LocationServiceStatus status => lastData.timestamp > 0 ? LocationServiceStatus.Running : _on ? LocationServiceStatus.Initializing : LocationServiceStatus.Stopped;
-    public void Start(float desiredAccuracyInMeters = 10, float updateDistanceInMeters = 10) => _on = true;
-    public void Stop() => _on = false;
+
+    public LocationServiceStatus status =>
+        lastData.timestamp > 0 ? LocationServiceStatus.Running
+        : _started ? LocationServiceStatus.Initializing
+        : LocationServiceStatus.Stopped;
+
+    public void Start(float desiredAccuracyInMeters = 10, float updateDistanceInMeters = 10) => _started = true;
+    public void Stop() => _started = false;
 }
 
 public class Compass
 {
     public bool supported = true;
-    bool _on;
-    public bool enabled { get => _on && supported; set => _on = value; }
+    bool _enabled;
+    public bool enabled { get => _enabled && supported; set => _enabled = value; }
     public float trueHeading;
 }
 

@@ -98,7 +98,7 @@ public class Dropdown : Selectable
             value = Mathf.Clamp(value, 0, options.Count - 1);
             if (_value == value || options.Count == 0) return;
             _value = value;
-            Show();
+            UpdateCaption();
             onValueChanged.Invoke(value);
         }
     }
@@ -106,17 +106,17 @@ public class Dropdown : Selectable
     public void AddOptions(List<OptionData> list)
     {
         options.AddRange(list);
-        Show();
+        UpdateCaption();
     }
 
     public void ClearOptions()
     {
         options.Clear();
         _value = 0;
-        Show();
+        UpdateCaption();
     }
 
-    void Show()
+    void UpdateCaption()
     {
         if (captionText) captionText.text = _value < options.Count ? options[_value].text : "";
     }
