@@ -6,17 +6,13 @@ public class CardsTests
     const string In = "gps -34.6037 -58.3816; click btnLoginSession; type inputUserLogin maria; type inputPassLogin secreto1; click btnLogin; wait 3; ";
     const string Wrong = "tap card2; wait 1; click btnFalse; wait 1; ";
 
-    static JToken Maria(GameRun g) => g.Server.Players.First(p => (string)p["nickname"] == "maria");
-
     static string Play(GameRun g, string commands) => g.Play(In + commands, "FRAME_MS=15");
-
-    static string Before(string o) => o[..o.LastIndexOf("--- screen")];
 
     [Fact]
     public void CatalogBuildsEveryCardWithItsTypeIcon()
     {
         using var g = new GameRun();
-        Maria(g)["inventory"] = new JArray(1, 2, 3, 4, 5, 6);
+        g.Player("maria")["inventory"] = new JArray(1, 2, 3, 4, 5, 6);
         var rows = GameRun.Screen(Play(g, "click btnAlbum; wait 1; show"), "AlbumPanel/Rows");
         Assert.Equal(new[] { "OldTestament", "NewTestament", "MarianAdvocation", "Saint", "Saint" },
             rows.Where(l => l.Contains("/icon:")).Select(l => l.Split("image icon")[1].Trim()));
@@ -29,7 +25,7 @@ public class CardsTests
     {
         using var g = new GameRun();
         var o = Play(g, "show; gps -34.615 -58.395; wait 2; gps -34.6037 -58.3816; wait 2; show");
-        var first = Before(o);
+        var first = GameRun.Before(o);
         Assert.Contains("Map/card1: at 67,94", first);
         Assert.Contains("Map/video6: at -0,162", first);
         Assert.DoesNotContain("card7", first);
@@ -43,14 +39,14 @@ public class CardsTests
     {
         using var g = new GameRun();
         var o = Play(g, "tap card1; wait 1; show; click btnTrue; wait 1; click TriviaWindow/btnClose; wait 1; click btnAlbum; wait 1; show");
-        var ask = Before(o);
+        var ask = GameRun.Before(o);
         Assert.Contains("QuestionPanel/pregunta: \"Moisés recibió las tablas de la Ley en el Sinaí.\"", ask);
         Assert.Contains("QuestionPanel/nombrePersonaje: \"<color=#769E6B><b>¡Hola!</b></color> Soy Moisés\"", ask);
         Assert.Contains("QuestionPanel/imagen: image cardArt", ask);
         Assert.Contains("PlayOneShot correcta", o);
         Assert.True((bool)g.Server.Answers.Single()["correct"]);
         Assert.DoesNotContain(g.Server.MapItems, m => (int)m["id"] == 1);
-        Assert.Equal(new[] { 1, 1 }, Maria(g)["inventory"].Values<int>());
+        Assert.Equal(new[] { 1, 1 }, g.Player("maria")["inventory"].Values<int>());
         Assert.Empty(GameRun.Screen(o, "Map/card1"));
         Assert.Equal(2, GameRun.Screen(o, "Rows/Card1/Text").Length);
     }
@@ -63,7 +59,7 @@ public class CardsTests
         Assert.Contains("PlayOneShot incorrecta", o);
         Assert.False((bool)g.Server.Answers.Single()["correct"]);
         Assert.DoesNotContain(g.Server.MapItems, m => (int)m["id"] == 2);
-        Assert.Equal(new[] { 1 }, Maria(g)["inventory"].Values<int>());
+        Assert.Equal(new[] { 1 }, g.Player("maria")["inventory"].Values<int>());
         Assert.Empty(GameRun.Screen(o, "card2"));
         Assert.Empty(GameRun.Screen(o, "Trivia"));
     }
@@ -73,26 +69,26 @@ public class CardsTests
     {
         using var g = new GameRun();
         var o = Play(g, Wrong + "show; click btnReintentarPorMonedas; wait 1; show");
-        Assert.Contains("TriviaWindow/WrongPanel/btnReintentarPorMonedas: button", Before(o));
-        Assert.Empty(GameRun.Screen(Before(o), "QuestionPanel"));
+        Assert.Contains("TriviaWindow/WrongPanel/btnReintentarPorMonedas: button", GameRun.Before(o));
+        Assert.Empty(GameRun.Screen(GameRun.Before(o), "QuestionPanel"));
         Assert.Contains("HUD/Trivia/TriviaWindow/QuestionPanel/pregunta: \"Zaqueo era pescador.\"", GameRun.Screen(o, "QuestionPanel"));
-        Assert.Equal(5, (int)Maria(g)["monedas"]);
+        Assert.Equal(5, (int)g.Player("maria")["monedas"]);
 
         using var poor = new GameRun();
-        Maria(poor)["monedas"] = 3;
+        poor.Player("maria")["monedas"] = 3;
         o = Play(poor, Wrong + "click btnReintentarPorMonedas; wait 1; show");
         Assert.Contains("HUD/noCoinsPopup/Panel/Text: \"No tienes monedas suficientes\"", GameRun.Screen(o, "noCoinsPopup"));
         Assert.Empty(GameRun.Screen(o, "QuestionPanel"));
-        Assert.Equal(3, (int)Maria(poor)["monedas"]);
+        Assert.Equal(3, (int)poor.Player("maria")["monedas"]);
     }
 
     [Fact]
     public void AlbumCardsOpenTheirPanelByType()
     {
         using var g = new GameRun();
-        Maria(g)["inventory"] = new JArray(1, 3, 5);
+        g.Player("maria")["inventory"] = new JArray(1, 3, 5);
         var o = Play(g, "click btnAlbum; wait 1; click Card1; click Card3; wait 1; show; click MarianPanel/btnClose; click Card5; wait 1; show");
-        var marian = Before(o);
+        var marian = GameRun.Before(o);
         Assert.Contains("HUD/MarianPanel/_Country: \"Argentina\"", marian);
         Assert.Contains("HUD/MarianPanel/_Pray: \"Virgen de Luján, ruega por nosotros.\"", marian);
         Assert.DoesNotContain("SaintPanel", marian);
@@ -108,7 +104,7 @@ public class CardsTests
     {
         using var g = new GameRun();
         var o = Play(g, "show; gps -34.6025 -58.3816; wait 1; show");
-        Assert.DoesNotContain("VideoPanel", Before(o));
+        Assert.DoesNotContain("VideoPanel", GameRun.Before(o));
         Assert.Contains("HUD/VideoPanel/Image: image videoImage", GameRun.Screen(o, "VideoPanel"));
     }
 

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using GameServerStandIn;
+using Newtonsoft.Json.Linq;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -43,6 +44,11 @@ public sealed class GameRun : IDisposable
     // The lines of the last `show` that start with the given path.
     public static string[] Screen(string output, string path) =>
         output[output.LastIndexOf("--- screen")..].Split('\n').Where(l => l.Contains(path + ":") || l.Contains(path + "/")).ToArray();
+
+    // The output before the last `show`.
+    public static string Before(string output) => output[..output.LastIndexOf("--- screen")];
+
+    public JToken Player(string nickname) => Server.Players.First(p => (string)p["nickname"] == nickname);
 
     public void Dispose()
     {

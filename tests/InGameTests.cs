@@ -14,10 +14,6 @@ public class InGameTests
 
     static string Watch(int n) => string.Concat(Enumerable.Repeat("wait 0.5; show; ", n));
 
-    static string Before(string o) => o[..o.LastIndexOf("--- screen")];
-
-    static JToken P(GameRun g, string nick) => g.Server.Players.First(p => (string)p["nickname"] == nick);
-
     // Plays and waits until the server has seen the player leave (so that everything it sent has arrived).
     static string Run(GameRun g, string commands)
     {
@@ -39,10 +35,10 @@ public class InGameTests
     public void EnteringTakesTheAccount()
     {
         using var g = new GameRun();
-        var m = P(g, "maria");
+        var m = g.Player("maria");
         (m["hidratacion"], m["energia"], m["salud"]) = (75, 50, 25);
         var o = Run(g, In("maria", "show; ") + "click btnProfile; click btnAlbum; wait 1; show");
-        Assert.Contains("Managers/LoadingPanel/Text: \"Cargando...\"", Before(o));
+        Assert.Contains("Managers/LoadingPanel/Text: \"Cargando...\"", GameRun.Before(o));
         Assert.Empty(GameRun.Screen(o, "LoadingPanel"));
         var shown = string.Join("\n", GameRun.Screen(o, "HUD").Concat(GameRun.Screen(o, "LocalPlayer")));
         foreach (var line in new[] { "LocalPlayer/chibiFemale/Body: skin cz_f_01", "Chibis/chibiFemale/Body: skin cz_f_01",
@@ -56,7 +52,7 @@ public class InGameTests
     {
         using var g = new GameRun();
         var run = Task.Run(() => g.Play(In("maria") + Go("6035") + "show; wait 30"));
-        Assert.True(SpinWait.SpinUntil(() => (int)P(g, "maria")["score"] == 123, 30000));
+        Assert.True(SpinWait.SpinUntil(() => (int)g.Player("maria")["score"] == 123, 30000));
         Assert.False(run.IsCompleted); // sent by the 15 s timer, long before the quit
         Assert.Contains("LocalPlayer: at 0,27", GameRun.Screen(await run, "LocalPlayer"));
     }
@@ -80,7 +76,7 @@ public class InGameTests
         var png = Path.Combine(g.Prefs, "me.png");
         File.WriteAllBytes(png, new UnityEngine.Texture2D(8, 8).EncodeToPNG());
         var (_, o) = Two(g, New + "wait 25", In("maria") + "tap NetworkPlayer(Clone); wait 1; show; click exitBtn; show", "GALLERY_IMAGE=" + png);
-        var popup = Before(o);
+        var popup = GameRun.Before(o);
         foreach (var line in new[] { "NetworkPlayer(Clone)/Player/chibiFemale/Body: skin cz_f_02", "Content/typeName: \"rosarosa\"",
             "Content/typeImage: image", "OnlineProfile/nickname: \"rosarosa\"", "OnlineProfile/ciudad: \"Lima\"", "OnlineProfile/picture: image" })
             Assert.Contains(line, popup);
@@ -93,7 +89,7 @@ public class InGameTests
         using var g = new GameRun();
         var o = Run(g, In("maria") + "click btnEditAccount; click btnNextSkin; click btnNextSkin; click btnPrevSkin; click btnSave; wait 1; show");
         Assert.Contains("LocalPlayer/chibiFemale/Body: skin cz_f_02", GameRun.Screen(o, "LocalPlayer"));
-        Assert.Equal("cz_f_02", (string)P(g, "maria")["tipo"]);
+        Assert.Equal("cz_f_02", (string)g.Player("maria")["tipo"]);
         Assert.Contains("LocalPlayer/chibiFemale/Body: skin cz_f_02", GameRun.Screen(Run(g, In(null) + "show"), "LocalPlayer"));
     }
 
@@ -103,7 +99,7 @@ public class InGameTests
         using var g = new GameRun();
         var o = Run(g, In("maria") + Go("6035") + "click btnQuit; show");
         Assert.DoesNotContain("--- screen", o);
-        Assert.Equal(123, (int)P(g, "maria")["score"]);
+        Assert.Equal(123, (int)g.Player("maria")["score"]);
     }
 
     [Fact]
@@ -111,7 +107,7 @@ public class InGameTests
     {
         using var g = new GameRun();
         Run(g, In("maria") + Go("6036") + Go("6035") + Go("6034") + Go("6033") + "wait 12");
-        Assert.Equal(126, (int)P(g, "maria")["score"]);
+        Assert.Equal(126, (int)g.Player("maria")["score"]);
     }
 
     [Fact]
@@ -120,7 +116,7 @@ public class InGameTests
         using var g = new GameRun();
         g.Server.MapItems.Add(JObject.Parse("{id:8, itemId:2, lat:-34.5925, lng:-58.3816, tipo:'card'}"));
         var o = Run(g, In("maria") + Go("6016") + "show; " + Go("6014") + "show");
-        Assert.DoesNotContain("card8", Before(o));
+        Assert.DoesNotContain("card8", GameRun.Before(o));
         Assert.Single(GameRun.Screen(o, "Map/card8"));
     }
 
@@ -128,11 +124,11 @@ public class InGameTests
     public void FigureAndSkinFollowTipo()
     {
         using var g = new GameRun();
-        P(g, "maria")["tipo"] = "cz_m_02";
+        g.Player("maria")["tipo"] = "cz_m_02";
         var male = Run(g, In("maria") + "click btnProfile; show");
         Assert.Contains("LocalPlayer/chibiMale/Body: skin cz_m_02", GameRun.Screen(male, "LocalPlayer"));
         Assert.Equal(new[] { "HUD/ProfilePanel/Chibis/chibiMale/Body: skin cz_m_02" }, GameRun.Screen(male, "Chibis"));
-        P(g, "maria")["tipo"] = "robot";
+        g.Player("maria")["tipo"] = "robot";
         var other = Run(g, In(null) + "click btnProfile; show");
         Assert.Equal(new[] { "LocalPlayer: at 0,0", "LocalPlayer/chibiDefault/Body: skin cz_f_02" }, GameRun.Screen(other, "LocalPlayer"));
         Assert.Empty(GameRun.Screen(other, "Chibis"));

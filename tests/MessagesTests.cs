@@ -13,7 +13,7 @@ public class MessagesTests
     static string Hud(string o) => string.Join("\n", GameRun.Screen(o, "HUD"));
 
     // The HUD at the show before the last one.
-    static string HudBefore(string o) => Hud(o[..o.LastIndexOf("--- screen")]);
+    static string HudBefore(string o) => Hud(GameRun.Before(o));
 
     static void Until(Func<bool> done, Task run)
     {

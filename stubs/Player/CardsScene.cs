@@ -69,15 +69,8 @@ public static partial class Scenes
         Label("Text", row.transform);
         Add<Image>("icon", row.transform);
         Set(album, "rowPrefab", row);
-        Set(album, "marianPanel", Fill(CardPanel<MAdvUIsetter>("MarianPanel", hud)));
-        Set(album, "saintPanel", Fill(CardPanel<SaintAndBlessedSetterUI>("SaintPanel", hud)));
+        Set(album, "marianPanel", PopupWith<MAdvUIsetter>("MarianPanel", hud, true).GetComponent<MAdvUIsetter>());
+        Set(album, "saintPanel", PopupWith<SaintAndBlessedSetterUI>("SaintPanel", hud, true).GetComponent<SaintAndBlessedSetterUI>());
         Btn("btnAlbum", hud, album.ShowAlbum, "Álbum");
-    }
-
-    static T CardPanel<T>(string name, Transform parent) where T : Component
-    {
-        var panel = Go(name, parent, false);
-        Btn("btnClose", panel.transform, () => panel.SetActive(false));
-        return panel.AddComponent<T>();
     }
 }

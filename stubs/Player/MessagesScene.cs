@@ -24,9 +24,9 @@ public static partial class Scenes
             "_pendingUi", "Pendiente", "_acceptedUi", "Aceptada", "_rejectedUi", "Rechazada"));
         Set(ui, "sentPrefab", Row<SentMessageUI>("SentRow"));
         Set(ui, "sentInvitationPrefab", Row<SentMessageUI>("SentInvitationRow"));
-        Set(ui, "popupNewMessage", Pop<PopupNewMessageUI>("popupNewMessage", t, true));
-        Set(ui, "popupReceived", Pop<PopupReceivedUI>("popupReceived", t, false));
-        Set(ui, "popupInvitation", Pop<PopupInvitationUI>("popupInvitation", t, true));
+        Set(ui, "popupNewMessage", PopupWith<PopupNewMessageUI>("popupNewMessage", t, true));
+        Set(ui, "popupReceived", PopupWith<PopupReceivedUI>("popupReceived", t, false));
+        Set(ui, "popupInvitation", PopupWith<PopupInvitationUI>("popupInvitation", t, true));
         Fill(ui);
         Set(ui, "_refreshAnimation", Get<Button>(ui, "_refreshMessages").gameObject.AddComponent<Animation>());
         Btn("btnClose", t, () => panel.SetActive(false));
@@ -38,24 +38,5 @@ public static partial class Scenes
     {
         c.gameObject.SetActive(false);
         return c.gameObject;
-    }
-
-    // A list row prefab; labels are (field, text) pairs for the row's marks.
-    static GameObject Row<T>(string name, params string[] labels) where T : Component
-    {
-        var row = Go(name);
-        Host.Prefab(row);
-        var c = row.AddComponent<T>();
-        for (int i = 0; i < labels.Length; i += 2) Set(c, labels[i], Label(labels[i], row.transform, labels[i + 1]).gameObject);
-        Fill(c);
-        return row;
-    }
-
-    static GameObject Pop<T>(string name, Transform parent, bool close) where T : Component
-    {
-        var popup = Go(name, parent, false);
-        Fill(popup.AddComponent<T>());
-        if (close) Btn("btnClose", popup.transform, () => popup.SetActive(false));
-        return popup;
     }
 }

@@ -15,10 +15,10 @@ public static partial class Scenes
             Set(view, "_view" + kind, v.gameObject);
             Set(view, "podium" + kind, Enumerable.Range(1, 3).Select(i => Podium("Podium" + i, v)).ToArray());
             Set(view, "_list" + kind + "Parent", Go("List", v).transform);
-            Set(view, "_list" + kind + "Prefab", Row("Row"));
+            Set(view, "_list" + kind + "Prefab", Row<RankedEntityView>("Row"));
             Set(view, "btnGet" + kind, Btn("btnGet" + kind, panel.transform, null, tab));
         }
-        Set(view, "_myListPrefab", Row("MyPlace"));
+        Set(view, "_myListPrefab", Row<RankedEntityView>("MyPlace"));
         Btn("btnClose", panel.transform, () => panel.SetActive(false));
         Btn("btnRankings", hud, () => panel.SetActive(true), "Rankings");
     }
@@ -29,13 +29,5 @@ public static partial class Scenes
         var e = Fill(Go(name, parent).AddComponent<RankedEntityView>());
         for (int i = 0; i < 2; i++) e.transform.GetChild(i).gameObject.SetActive(false);
         return e;
-    }
-
-    static GameObject Row(string name)
-    {
-        var row = Go(name);
-        Host.Prefab(row);
-        Fill(row.AddComponent<RankedEntityView>());
-        return row;
     }
 }
