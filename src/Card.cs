@@ -18,9 +18,10 @@ public class Card : MonoBehaviour
         Emit("pickUpItem", TriviaController.Instance.PickUpItem);
     }
 
+    // Only a card answered wrong is discarded; a card won is picked up instead.
     public void DestroyCard()
     {
-        Emit("discardItem", TriviaController.Instance.DiscardItem);
+        if (IsDirty) Emit("discardItem", TriviaController.Instance.DiscardItem);
     }
 
     private void Emit(string ev, Action<JSONObject> callback)

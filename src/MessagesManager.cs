@@ -120,10 +120,13 @@ public class MessagesManager : MonoBehaviour
         Ns.EmitToServer(d, "sendMessage", r =>
         {
             if (!Ok(r)) return;
-            var id = r[0]["id"].str;
-            _conversation.updateSent(0, Message.MessageState.Sent, id);
-            _ui.SentMessageUi.Find(x => x.tempId == m.tempId).messageId = id;
-            _ui.UpdateMessageState(id, Message.MessageState.Sent);
+            m.id = r[0]["id"].str;
+            m.currentState = Message.MessageState.Sent;
+            // A refresh may have replaced the rows: it shows the message from the server.
+            var row = _ui.SentMessageUi.Find(x => x.tempId == m.tempId);
+            if (row == null) return;
+            row.messageId = m.id;
+            _ui.UpdateMessageState(m.id, Message.MessageState.Sent);
         });
     }
 

@@ -6,6 +6,23 @@ public class ProfileController : MonoBehaviour
 {
     [SerializeField] protected Text nickname, score, monedas, pais, region, ciudad;
     [SerializeField] protected Image picture;
+    private bool _following;
+
+    // The local player's profile shows the score and coins of its first opening and follows them from then on.
+    private void OnEnable()
+    {
+        if (_following || this is OnlineProfileController) return;
+        _following = true;
+        var local = FindObjectOfType<PlayersManager>().GetLocalPlayer();
+        local.humanPlayerData.OnScoreUpdate += ShowScore;
+        local.localPlayerData.OnCoinsUpdate += ShowCoins;
+        ShowScore(local.humanPlayerData.Score);
+        ShowCoins(local.localPlayerData.Coins);
+    }
+
+    private void ShowScore(uint value) => score.text = value.ToString();
+
+    private void ShowCoins(uint value) => monedas.text = value.ToString();
 
     public void SetLocalPlayerProfile(Player player)
     {

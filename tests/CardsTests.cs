@@ -44,6 +44,7 @@ public class CardsTests
         Assert.Contains("QuestionPanel/nombrePersonaje: \"<color=#769E6B><b>¡Hola!</b></color> Soy Moisés\"", ask);
         Assert.Contains("QuestionPanel/imagen: image cardArt", ask);
         Assert.Contains("PlayOneShot correcta", o);
+        Assert.DoesNotContain("discardItem failed", o);
         Assert.True((bool)g.Server.Answers.Single()["correct"]);
         Assert.DoesNotContain(g.Server.MapItems, m => (int)m["id"] == 1);
         Assert.Equal(new[] { 1, 1 }, g.Player("maria")["inventory"].Values<int>());
@@ -68,11 +69,12 @@ public class CardsTests
     public void RetryCostsFiveCoinsAndAsksTheNewQuestion()
     {
         using var g = new GameRun();
-        var o = Play(g, Wrong + "show; click btnReintentarPorMonedas; wait 1; show");
+        var o = Play(g, "click btnProfile; " + Wrong + "show; click btnReintentarPorMonedas; wait 1; show");
         Assert.Contains("TriviaWindow/WrongPanel/btnReintentarPorMonedas: button", GameRun.Before(o));
         Assert.Empty(GameRun.Screen(GameRun.Before(o), "QuestionPanel"));
         Assert.Contains("HUD/Trivia/TriviaWindow/QuestionPanel/pregunta: \"Zaqueo era pescador.\"", GameRun.Screen(o, "QuestionPanel"));
         Assert.Equal(5, (int)g.Player("maria")["monedas"]);
+        Assert.Contains("HUD/ProfilePanel/monedas: \"5\"", GameRun.Screen(o, "HUD/ProfilePanel"));
 
         using var poor = new GameRun();
         poor.Player("maria")["monedas"] = 3;

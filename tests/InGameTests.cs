@@ -51,10 +51,12 @@ public class InGameTests
     public async Task WalkingMovesTheAvatarScoresAndSendsTheStatusEvery15s()
     {
         using var g = new GameRun();
-        var run = Task.Run(() => g.Play(In("maria") + Go("6035") + "show; wait 30"));
+        var run = Task.Run(() => g.Play(In("maria", "click btnProfile; ") + Go("6035") + "show; wait 30"));
         Assert.True(SpinWait.SpinUntil(() => (int)g.Player("maria")["score"] == 123, 30000));
         Assert.False(run.IsCompleted); // sent by the 15 s timer, long before the quit
-        Assert.Contains("LocalPlayer: at 0,27", GameRun.Screen(await run, "LocalPlayer"));
+        var o = await run;
+        Assert.Contains("LocalPlayer: at 0,27", GameRun.Screen(o, "LocalPlayer"));
+        Assert.Contains("HUD/ProfilePanel/score: \"123\"", GameRun.Screen(o, "HUD/ProfilePanel"));
     }
 
     [Fact]

@@ -114,13 +114,14 @@ public class MenuTests
         using var g = new GameRun();
         g.Server.Players.Add(new JObject { ["id"] = 50, ["nickname"] = "gloria7", ["email"] = "gloria@example.com" });
         var o = Play(g, string.Format(Signup, "gloria7", "bad-mail") + "show; toggle checkTerms; type inputEmailSignup maria@example.com; show; toggle checkTerms; show; "
-            + "type inputFirstName; click btnSignUp; show; type inputFirstName Ana; click btnSignUp; wait 3; show; type inputUserSignup nuevo1; click btnSignUp; wait 3; show", "LANGUAGE=English");
+            + "type inputFirstName; show; type inputFirstName Ana; click btnSignUp; wait 3; show; type inputUserSignup nuevo1; click btnSignUp; wait 3; show", "LANGUAGE=English");
         var s = Shows(o);
         Assert.Contains("inputEmailSignup/Status: image error", s[1]);
         Assert.Contains("btnSignUp: button (off)", s[1]);
         Assert.Contains("btnSignUp: button (off)", s[2]);
         Assert.Contains("btnSignUp: button\n", s[3].Replace("\r", ""));
-        Assert.Contains("popUpSignup/Panel/Text: \"" + L("lblEmptyLabelsAlert") + "\"", s[4]);
+        Assert.Contains("btnSignUp: button (off)", s[4]);
+        Assert.Contains("inputFirstName/Status: image error", s[4]);
         Assert.Contains("popUpSignup/Panel/Text: \"El nickname ya está en uso\"", s[5]);
         Assert.Contains("popUpSignup/Panel/Text: \"El email ya está registrado\"", s[6]);
         Assert.DoesNotContain("ProfileScreen", o);

@@ -6,14 +6,17 @@ public class MessagesTests
 {
     // Each running player ties up a pool thread (its output read); the in-process server needs free ones.
 
-    // Signs in (own PlayerPrefs, so players may run side by side), opens the messages screen, then does `then`.
-    static string Inbox(GameRun g, string nick, string then) => g.Play("gps -34.6037 -58.3816; click btnLoginSession; type inputUserLogin " + nick
-        + "; type inputPassLogin secreto1; click btnLogin; wait 1; click btnMessages; wait 1; " + then + "; show", "PREFS_DIR=" + Path.Combine(g.Prefs, nick));
+    // Signs in (own PlayerPrefs, so players may run side by side), does `first`, opens the messages screen, then does `then`.
+    static string Inbox(GameRun g, string nick, string then, string first = "") => g.Play("gps -34.6037 -58.3816; click btnLoginSession; type inputUserLogin " + nick
+        + "; type inputPassLogin secreto1; click btnLogin; wait 1; " + first + "click btnMessages; wait 1; " + then + "; show", "PREFS_DIR=" + Path.Combine(g.Prefs, nick));
 
     static string Hud(string o) => string.Join("\n", GameRun.Screen(o, "HUD"));
 
     // The HUD at the show before the last one.
     static string HudBefore(string o) => Hud(GameRun.Before(o));
+
+    // The HUD at the n-th show.
+    static string HudAt(string o, int n) => Hud(string.Join("--- screen", o.Split("--- screen")[..(n + 1)]));
 
     static void Until(Func<bool> done, Task run)
     {
@@ -30,13 +33,15 @@ public class MessagesTests
     public void InboxShowsNoMessagesThenRefreshFetchesAndCounts()
     {
         using var g = new GameRun();
-        var zero = Task.Run(() => Inbox(g, "zero", "show; click btnNewMessage; wait 1; type popupNewMessage/text Hola; click popupNewMessage/send; wait 10; click _refreshMessages; wait 1"));
+        var zero = Task.Run(() => Inbox(g, "zero", "show; click btnNewMessage; wait 1; type popupNewMessage/text Hola; click popupNewMessage/send; click _refreshMessages; wait 10; show; click _refreshMessages; wait 1"));
         Until(() => g.Server.Messages.Count > 2, zero);
         g.Server.Messages.Add(JObject.Parse("{id:'9',from:'ana',to:'zero',message:{nickname:'ana',text:'Te espero'},currentState:'Sent'}"));
         var o = zero.Result;
-        var before = HudBefore(o);
+        var before = HudAt(o, 1);
         Assert.Contains("dontReceivedMessages: \"No tienes mensajes\"", before);
         Assert.Contains("dontSentMessages: \"No has enviado mensajes\"", before);
+        Assert.DoesNotContain("Exception", o);
+        Assert.EndsWith("\"Sent\"", Assert.Single(GameRun.Screen(GameRun.Before(o), "SentRow(Clone)/state")));
         var after = Hud(o);
         Assert.Contains("MessageRow(Clone)/emisorName: \"ana\"", after);
         Assert.Contains("MessageRow(Clone)/message: \"Te espero\"", after);
@@ -51,7 +56,8 @@ public class MessagesTests
     public void ReadingAMessageShowsItConfirmsOnceAndLowersCounts()
     {
         using var g = new GameRun();
-        var o = Inbox(g, "maria", "show; click MessageRow(Clone)/btnFriendBox; click popupReceived/close; click MessageRow(Clone)/btnFriendBox; wait 1");
+        var o = Inbox(g, "maria", "show; click MessageRow(Clone)/btnFriendBox; click popupReceived/close; click MessageRow(Clone)/btnFriendBox; wait 1", "show; ");
+        Assert.Contains("btnMessages/badge: \"2\"", HudAt(o, 1));
         var before = HudBefore(o);
         Assert.Contains("MessageRow(Clone)/newMessagesCant: \"Nuevo\"", before);
         Assert.Contains("MessageRow(Clone)/emisorName: \"juan\"", before);
@@ -71,13 +77,16 @@ public class MessagesTests
     public void WrittenMessageIsSentWithTheServerIdAndReachesTheAddressee()
     {
         using var g = new GameRun();
-        var lucia = Task.Run(() => Inbox(g, "lucia", "wait 30; click MessageRow(Clone)/btnFriendBox; click popupReceived/reply; wait 1"));
+        var lucia = Task.Run(() => Inbox(g, "lucia", "click MessageRow(Clone)/btnFriendBox; click popupReceived/reply; wait 1", "show; wait 30; show; "));
         Until(() => g.Server.Online.Values.Any(p => (string)p["nickname"] == "lucia"), lucia);
         var o = Inbox(g, "pedro", "click btnNewMessage; wait 1; select popupNewMessage/friends 1; type popupNewMessage/text Hola Lucía; click popupNewMessage/send; wait 1");
         Assert.Contains("SentRow(Clone)/addressee: \"lucia\"", Hud(o));
         Assert.Contains("SentRow(Clone)/state: \"Sent\"", Hud(o));
         Assert.Equal("lucia", (string)g.Server.Messages.Single(m => (string)m["id"] == "5")["to"]);
-        var l = Hud(lucia.Result);
+        var seen = lucia.Result;
+        Assert.DoesNotContain("badge", HudAt(seen, 1));
+        Assert.Contains("btnMessages/badge: \"1\"", HudAt(seen, 2));
+        var l = Hud(seen);
         Assert.Contains("MessageRow(Clone)/message: \"Hola Lucía\"", l);
         Assert.Contains("popupNewMessage/friends: choice \"pedro\"", l);
     }

@@ -68,7 +68,7 @@ public static partial class Scenes
             var field = Add<InputField>(name, signup.transform);
             Add<Image>("Status", field.transform);
             Set(ui, name, field);
-            if (!name.EndsWith("Name")) field.onValueChanged.AddListener(_ => validator.ValidateSignup());
+            field.onValueChanged.AddListener(_ => validator.ValidateSignup());
         }
         ui.inputPassSignup.inputType = InputField.InputType.Password;
         ui.checkTerms = Add<Toggle>("checkTerms", signup.transform);

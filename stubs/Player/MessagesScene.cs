@@ -9,14 +9,16 @@ public static partial class Scenes
     {
         var panel = Go("Messages", hud, false);
         var t = panel.transform;
-        var ui = panel.AddComponent<MessagesControllerUI>();
+        // The scripts sit on the HUD, so that the badge counts and listens from the game's entry.
+        var ui = hud.gameObject.AddComponent<MessagesControllerUI>();
         var counters = new[] { "cantMessagesReceived", "cantMessagesPend" }.Select(n =>
         {
             var label = Label(n, Go(n + "Badge", t, false).transform, "0");
             Set(ui, n, label);
             return label;
         }).ToArray();
-        Set(panel.AddComponent<MessagesManager>(), "counters", counters);
+        var manager = hud.gameObject.AddComponent<MessagesManager>();
+        Set(manager, "counters", counters);
         ui.dontReceivedMessages = Off(Label("dontReceivedMessages", t, "No tienes mensajes"));
         ui.dontSentMessages = Off(Label("dontSentMessages", t, "No has enviado mensajes"));
         Set(ui, "receivedPrefab", Row<ReceiveMessageUI>("MessageRow", "newMessagesCant", "Nuevo"));
@@ -27,10 +29,14 @@ public static partial class Scenes
         Set(ui, "popupNewMessage", PopupWith<PopupNewMessageUI>("popupNewMessage", t, true));
         Set(ui, "popupReceived", PopupWith<PopupReceivedUI>("popupReceived", t, false));
         Set(ui, "popupInvitation", PopupWith<PopupInvitationUI>("popupInvitation", t, true));
-        Fill(ui);
+        Fill(ui, t);
         Set(ui, "_refreshAnimation", Get<Button>(ui, "_refreshMessages").gameObject.AddComponent<Animation>());
         Btn("btnClose", t, () => panel.SetActive(false));
-        var open = Btn("btnMessages", hud, () => panel.SetActive(true), "Mensajes");
+        var open = Btn("btnMessages", hud, () =>
+        {
+            panel.SetActive(true);
+            manager.RefreshMessagesAndInvitations(() => { });
+        }, "Mensajes");
         Get<Text>(hud.GetComponent<LocalPlayerUI>(), "badge").transform.SetParent(open.transform);
     }
 
