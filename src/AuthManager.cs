@@ -85,6 +85,8 @@ public class AuthManager : MonoBehaviour
             menuUI.btnGoStore.gameObject.SetActive(false);
             menuUI.btnAlertPlay.gameObject.SetActive(false);
             menuUI.btnClosePopUp.gameObject.SetActive(true);
+            // A refused sign-in drops the saved session, so the next one takes the typed credentials.
+            menuUI.LogOut();
         }
         menuUI.SetLoadingButtons(false);
         LoadingPopUp.Instance.Close();

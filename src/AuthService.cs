@@ -32,7 +32,9 @@ public class AuthService : MonoBehaviour
 
     public void Logout(string email,Action<JSONObject> action)
     {
-        _ns.EmitToServer(new JSONObject(email), "logout", action);
+        JSONObject data = new JSONObject();
+        data.AddField("email", email);
+        _ns.EmitToServer(data, "logout", action);
     }
 
     public void Register(JSONObject data, Action<JSONObject> action)

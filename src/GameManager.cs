@@ -33,6 +33,7 @@ public class GameManager : MonoBehaviour
         if (Instance != null && Instance != this)
         {
             Debug.LogWarning("No se permiten dos intancias de <GAMEMANAGER> , eliminando esta");
+            Destroy(gameObject);
             return;
         }
         

@@ -44,6 +44,7 @@ public class PlayersManager : MonoBehaviour
         var newPlayer = NewNetworkPlayer();
         newPlayer.humanPlayerData = new HumanPlayerData(ID, name, score);
         newPlayer.transform.position = position;
+        _playersInMap.Add(newPlayer);
     }
 
     public void PlayerDisconnected(string ID)
@@ -217,6 +218,7 @@ public class PlayersManager : MonoBehaviour
         newPlayer = pooledPlayers.Count > 0
             ? pooledPlayers.Pop()
             : Instantiate(networkPlayerPrefab, transform).transform.GetChild(0).GetComponent<HumanPlayer>();
+        newPlayer.transform.parent.gameObject.SetActive(true);
 
         return newPlayer;
     }

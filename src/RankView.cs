@@ -168,7 +168,7 @@ public class RankView : MonoBehaviour
         if (entities == null) return;
         // Scores must parse as integers. A zero or negative score removes the entry before places
         // are counted.
-        var validRanked = entities.Where(m => int.Parse(m.score) > 0).ToArray();
+        var validRanked = entities.Where(m => m != null && int.Parse(m.score) > 0).ToArray();
         for (int i = 0; i < validRanked.Length; i++)
         {
             validRanked[i].place = i + 1;
@@ -199,7 +199,7 @@ public class RankView : MonoBehaviour
     public void SetEteamsRanking(RankedEntity[] entities)
     {
         if (entities == null) return;
-        var validRanked = entities.Where(m => int.Parse(m.score) > 0).ToArray();
+        var validRanked = entities.Where(m => m != null && int.Parse(m.score) > 0).ToArray();
         for (int i = 0; i < validRanked.Length; i++)
         {
             validRanked[i].place = i + 1;

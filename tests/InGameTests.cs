@@ -63,7 +63,8 @@ public class InGameTests
     public void AnotherPlayerAppearsWithItsSkinWalksPast50UnitsAndLeaves()
     {
         using var g = new GameRun();
-        var (seen, _) = Two(g, In("maria") + Watch(60), In("juan") + Go("6034") + Go("6033") + "wait 3; click btnQuit");
+        // On devices whose culture writes a decimal comma, as the server reads a dot.
+        var (seen, _) = Two(g, In("maria") + Watch(60), In("juan") + Go("6034") + Go("6033") + "wait 3; click btnQuit", "CULTURE=es-AR");
         Assert.Contains("NetworkPlayer(Clone)/Player/chibiMale/Body: skin cz_m_01", seen);
         Assert.Contains("NetworkPlayer(Clone): at 0,0", seen);
         Assert.DoesNotContain("NetworkPlayer(Clone): at 0,40", seen);

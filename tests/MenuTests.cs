@@ -59,6 +59,14 @@ public class MenuTests
         o = Play(g, "wait 2; show");
         Assert.NotEmpty(GameRun.Screen(o, "btnLoginSession"));
         Assert.False(InGame(o));
+        // A saved password changed elsewhere: the refused Play drops the session and the typed one is taken and saved.
+        Play(g, string.Format(Login, "maria", "secreto1"));
+        g.Player("maria")["password"] = "nueva123";
+        o = Play(g, "click btnPlay; wait 3; show; click btnClose; " + string.Format(Login, "maria", "nueva123"));
+        Assert.Contains("popUpLogin/Panel/Text: \"Contraseña incorrecta\"", Shows(o)[1]);
+        Assert.Contains("btnLoginSession: button", Shows(o)[1]);
+        Assert.True(InGame(o));
+        Assert.True(InGame(Play(g, "click btnPlay; wait 3; show")));
     }
 
     [Fact]

@@ -149,7 +149,7 @@ public class MessagesTests
         c.updateSent(0, Sent, "7");
         Assert.Equal(("7", Sent, Pending), (b.id, b.currentState, a.currentState));
         c.updateSent(1, Sent);
-        Assert.Equal("", a.id);
+        Assert.Null(a.id);
         c.UpdateSentMessages("7", Read);
         Assert.Equal(Read, b.currentState);
         Assert.Throws<ArgumentOutOfRangeException>(() => c.updateSent(2, Sent));

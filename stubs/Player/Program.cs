@@ -18,7 +18,7 @@ public static class Program
 
     public static void Main()
     {
-        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo(Env("CULTURE", ""));
         PlayerPrefs.Folder = Env("PREFS_DIR", "prefs");
         Application.version = Env("APP_VERSION", "1.0.0");
         Application.systemLanguage = Enum.Parse<SystemLanguage>(Env("LANGUAGE", "Spanish"));
@@ -59,10 +59,10 @@ public static class Program
         switch (p[0])
         {
             case "show": Show(); return 0;
-            case "wait": return (int)(float.Parse(p[1]) * 30);
+            case "wait": return (int)(float.Parse(p[1], CultureInfo.InvariantCulture) * 30);
             case "quit": Application.Quit(); return 0;
             case "gps":
-                Input.location.lastData = new LocationInfo { latitude = float.Parse(p[1]), longitude = float.Parse(p[2]), horizontalAccuracy = 5, timestamp = Input.location.lastData.timestamp + 1 };
+                Input.location.lastData = new LocationInfo { latitude = float.Parse(p[1], CultureInfo.InvariantCulture), longitude = float.Parse(p[2], CultureInfo.InvariantCulture), horizontalAccuracy = 5, timestamp = Input.location.lastData.timestamp + 1 };
                 return 0;
             case "push":
                 var tb = p.Length > 2 ? p[2].Split(' ', 2) : new[] { "", "" };

@@ -97,8 +97,7 @@ public class GameServer
 
     static double ToDouble(JToken token)
     {
-        var text = token?.ToString(Formatting.None).Trim('"')
-            .Replace(NumberFormatInfo.CurrentInfo.NumberDecimalSeparator, ".").Replace(',', '.');
+        var text = token?.ToString(Formatting.None).Trim('"');
         return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? number : 0;
     }
 

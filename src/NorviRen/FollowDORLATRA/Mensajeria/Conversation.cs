@@ -50,8 +50,8 @@ namespace NorviRen.FollowDORLATRA.Mensajeria
         /// </summary>
         public void updateSent(int num, Message.MessageState newState, string givenID = "")
         {
-            // The id is overwritten even when givenID is omitted, leaving it empty.
-            sentMessages[sentMessages.Count - 1 - num].id = givenID;
+            // The id is kept when givenID is omitted.
+            if (givenID != "") sentMessages[sentMessages.Count - 1 - num].id = givenID;
             sentMessages[sentMessages.Count - 1 - num].currentState = newState;
         }
         public void UpdateSentMessages(string messageID, Message.MessageState newState)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
@@ -145,11 +146,10 @@ namespace NorviRen.FollowDORLATRA.Networking
         {
             Player _p = GameManager.Instance.User;
             JSONObject json = new JSONObject();
-            // Values are sent as strings; ToString uses the current culture, so the decimal
-            // separator depends on the device.
+            // Values are sent as strings, with a dot as the decimal separator on every device.
             json.AddField("id", id.ToString());
-            json.AddField("latitud", c.latitude.ToString());
-            json.AddField("longitud", c.longitude.ToString());
+            json.AddField("latitud", c.latitude.ToString(CultureInfo.InvariantCulture));
+            json.AddField("longitud", c.longitude.ToString(CultureInfo.InvariantCulture));
 
             switch (service)
             {

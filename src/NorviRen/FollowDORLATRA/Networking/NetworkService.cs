@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using GoShared;
 using SocketIO;
 using UnityEngine;
@@ -52,8 +53,8 @@ namespace NorviRen.FollowDORLATRA.Networking
             data.AddField("id", user.id.ToString());
             data.AddField("nickname", user.nickname);
             data.AddField("tipo", user.tipo);
-            data.AddField("latitud", location.latitude.ToString());
-            data.AddField("longitud", location.longitude.ToString());
+            data.AddField("latitud", location.latitude.ToString(CultureInfo.InvariantCulture));
+            data.AddField("longitud", location.longitude.ToString(CultureInfo.InvariantCulture));
             EmitToServer(data, "initPlayer");
             OnInitOnlinePlayer?.Invoke();
         }
