@@ -201,7 +201,7 @@ public class AuthManager : MonoBehaviour
             imgProfileString = StringTransformer.ScaleTexture(menuUI.genericImg.sprite.texture, 60, 60);
         }
 
-        data.AddField("guest", GameManager.Instance.guessPlayer);
+        data.AddField("guest", GameManager.Instance.guestPlayer);
         data.AddField ("imagenPerfil", imgProfileString);
         data.AddField ("dispositivoId", SystemInfo.deviceUniqueIdentifier);
         data.AddField ("lenguaje", menuUI.selectedLanguage.text);

@@ -19,14 +19,14 @@ public class AvatarPopup : MonoBehaviour
     private OnlineProfileController OnlineProfile;
 
 
-    NetworkService _nsNetworkService;
+    NetworkService _ns;
     
 
     // Start is called before the first frame update
     void Start()
     {
         // The NetworkService is looked up once, so one must already be in the scene at Start.
-        _nsNetworkService = FindObjectOfType<NetworkService>();
+        _ns = FindObjectOfType<NetworkService>();
         // OnClicked is reached through the type, so it is a static event; OnDestroy removes this
         // handler so no destroyed popup stays subscribed.
         OnlineAvatar.OnClicked += OnClickedAvatar;
@@ -55,7 +55,7 @@ public class AvatarPopup : MonoBehaviour
     {
         JSONObject _postData = new JSONObject();
         _postData.AddField("playerId", humanPlayer.humanPlayerData.ID);
-        _nsNetworkService.EmitToServer(_postData, "getUserInfo", CallBackUserInfo);
+        _ns.EmitToServer(_postData, "getUserInfo", CallBackUserInfo);
     }
 
 

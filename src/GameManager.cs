@@ -17,7 +17,7 @@ public class GameManager : MonoBehaviour
     public Player User { get; set; }
 
     public bool GetServerItems = false;
-    public bool guessPlayer = false;// para cuando estan adivinando al usuario
+    public bool guestPlayer = false;// para cuando juega como invitado
     public bool correctPromotionCode = false; // se puso un codigo de promo correcto 
 
     public static Dictionary<string,string> CountriesDatabase;

@@ -116,7 +116,7 @@ public class MenuUI : MonoBehaviour
 
         _playsAsUnregistered.onClick.AddListener(() =>
         {
-            GameManager.Instance.guessPlayer = true;
+            GameManager.Instance.guestPlayer = true;
             profileScreen.SetActive(true);
         });
 
@@ -164,7 +164,7 @@ public class MenuUI : MonoBehaviour
     //Es el metodo que se usa para cambiar la vestimenta del personaje.
     public void ChangeCharacterTexture(int i)
     {
-        int massLength = textureMale.Length - 1;
+        int maleLength = textureMale.Length - 1;
         int femaleLength = textureFemale.Length - 1;
         int minLength = 0;
 
@@ -173,9 +173,9 @@ public class MenuUI : MonoBehaviour
             indexMaleTextureArray += i;
 
             if (indexMaleTextureArray < minLength)
-                indexMaleTextureArray = massLength;
+                indexMaleTextureArray = maleLength;
 
-            if (indexMaleTextureArray > massLength)
+            if (indexMaleTextureArray > maleLength)
                 indexMaleTextureArray = minLength;
             male.GetComponent<SkinnedMeshRenderer>().material.mainTexture = textureMale[indexMaleTextureArray];
         }

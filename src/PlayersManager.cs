@@ -78,20 +78,20 @@ public class PlayersManager : MonoBehaviour
     {
         // The default figure and profile child 2 get the "cz_f_02" skin first. A tipo containing
         // "_f_" or "_m_" then replaces them, using profile child 0 for female and 1 for male.
-        SetGoMapstAvatar(chibiDefault, _chibiFemaleMaterials, "cz_f_02");
+        SetGoMapsAvatar(chibiDefault, _chibiFemaleMaterials, "cz_f_02");
         SetAvatarSkin(_chibisProfile.GetChild(2).gameObject, _chibiFemaleMaterials, "cz_f_02");
         _chibisProfile.GetChild(2).gameObject.SetActive(true);
 
         var player = GameManager.Instance.User;
         if (player.tipo.Contains("_f_"))
         {
-            SetGoMapstAvatar(chibiFemalePrefab, _chibiFemaleMaterials, player.tipo);
+            SetGoMapsAvatar(chibiFemalePrefab, _chibiFemaleMaterials, player.tipo);
             SetAvatarSkin(_chibisProfile.GetChild(0).gameObject, _chibiFemaleMaterials, player.tipo);
             _chibisProfile.GetChild(0).gameObject.SetActive(true);
         }
         else if (player.tipo.Contains("_m_"))
         {
-            SetGoMapstAvatar(chibiMalePrefab, _chibiMaleMaterials, player.tipo);
+            SetGoMapsAvatar(chibiMalePrefab, _chibiMaleMaterials, player.tipo);
             SetAvatarSkin(_chibisProfile.GetChild(1).gameObject, _chibiMaleMaterials, player.tipo);
             _chibisProfile.GetChild(1).gameObject.SetActive(true);
         }
@@ -144,11 +144,11 @@ public class PlayersManager : MonoBehaviour
 
     private void CheckDistancesTraveled()
     {
-        var bLM = _avatar.goMap.locationManager;
+        var locationManager = _avatar.goMap.locationManager;
         var pos = Vector3.zero;
 
         // Adds a new listener each time it runs, and each listener keeps its own pos.
-        bLM.onLocationChanged.AddListener((coords) =>
+        locationManager.onLocationChanged.AddListener((coords) =>
         {
             var vec3 = coords.convertCoordinateToVector();
             // pos starts at the world origin, so the first location update usually awards points.
@@ -164,7 +164,7 @@ public class PlayersManager : MonoBehaviour
     }
 
 
-    private void SetGoMapstAvatar(GameObject prefab, IEnumerable<Material> materials, string tipo)
+    private void SetGoMapsAvatar(GameObject prefab, IEnumerable<Material> materials, string tipo)
     {
         chibiDefault.SetActive(false);
         prefab.SetActive(true);

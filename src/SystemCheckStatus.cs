@@ -69,14 +69,14 @@ public class SystemCheckStatus : MonoBehaviour
     public void RunSystemCheck()
     {
         problemsDescription.text = string.Empty;
-        // The compass is switched on only long enough to read its state, then line 222 restores
-        // the old value.
+        // The compass is switched on only long enough to read its state, then the last line
+        // restores the old value.
         var tempState = Input.compass.enabled;
         Input.compass.enabled = true;
 
         // The quality result and the panel appear only when FPSCalculator reports. With no report,
         // the panel stays hidden.
-        if (fpsCalc) fpsCalc.onResultFPS += OnGetFSP;
+        if (fpsCalc) fpsCalc.onResultFPS += OnGetFPS;
         
         SetItemModalStatus(gyro, SystemInfo.supportsGyroscope && Input.gyro.enabled, noGyroDesc);
         SetItemModalStatus(compass, Input.compass.enabled, noCompassDesc);
@@ -88,12 +88,12 @@ public class SystemCheckStatus : MonoBehaviour
     {
         image.color = Color.white;
         image.sprite = mode ? on : off;
-        // Each missing feature adds its text plus a blank line. OnGetFSP trims the trailing
+        // Each missing feature adds its text plus a blank line. OnGetFPS trims the trailing
         // newlines.
         problemsDescription.text += mode ? "" : problemDesc + "\n\n";
     }
 
-    public void OnGetFSP(float fps)
+    public void OnGetFPS(float fps)
     {
         Debug.LogWarning("fps from systemcheck " + fps);
 

@@ -70,10 +70,10 @@ namespace NorviRen.FollowDORLATRA.Networking
             {   
                 
                 Vector3 newPosition = _pm.GetLocalPlayer().transform.position;
-                float dimentions = (newPosition - oldPosition).magnitude;
+                float distance = (newPosition - oldPosition).magnitude;
                 // Position is sent only after moving more than 50 world units since the last send,
                 // which limits traffic; the baseline moves only when a send happens.
-                if(dimentions > 50)
+                if(distance > 50)
                 {
                     Debug.LogWarning("ENVIANDO POSICION AL SERVIDOR");
                     oldPosition = newPosition;
