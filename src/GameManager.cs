@@ -42,7 +42,7 @@ public class GameManager : MonoBehaviour
     
     private void Start()
     {
-        Screen.sleepTimeout = (int) SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         SceneManager.sceneLoaded += SceneLoaded; 
         SceneManager.sceneUnloaded += SceneUnloaded;
     }

@@ -213,9 +213,7 @@ public class PlayersManager : MonoBehaviour
 
     private HumanPlayer NewNetworkPlayer()
     {
-        HumanPlayer newPlayer = null;
-
-        newPlayer = pooledPlayers.Count > 0
+        HumanPlayer newPlayer = pooledPlayers.Count > 0
             ? pooledPlayers.Pop()
             : Instantiate(networkPlayerPrefab, transform).transform.GetChild(0).GetComponent<HumanPlayer>();
         newPlayer.transform.parent.gameObject.SetActive(true);

@@ -40,19 +40,19 @@ public class RankManager : MonoBehaviour
    {
        // The "has" flags are set only after a successful response, so a failed or unanswered
        // request leaves the list fetchable again.
-       if (hasPlayers != true) 
+       if (!hasPlayers) 
        _rankData?.GetRankData(OnGetRankPlayersData, 0, GameManager.Instance.User.id,limit);
    }
 
    private void CallRankCountriesData()
    {
-       if (hasCountries != true)
+       if (!hasCountries)
        _rankData?.GetRankData(OnGetRankCountriesData, 1, GameManager.Instance.User.id,limit);
    }
    
    private void CallRankEteamsData()
    {
-       if (hasEteams != true)
+       if (!hasEteams)
        _rankData?.GetRankData(OnGetRankEteamsData, 2, GameManager.Instance.User.id,limit);
    }
 

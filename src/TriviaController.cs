@@ -101,7 +101,7 @@ public class TriviaController : MonoBehaviour
         
         answerAttempt = true;
         
-        cartaActualObtenida = Respuesta == preguntaActiva.correctAnswer ? true : false;
+        cartaActualObtenida = Respuesta == preguntaActiva.correctAnswer;
         this.AnimController.Answered(cartaActualObtenida);
         
         sentData.AddField("playerId", int.Parse(localPlayer.humanPlayerData.ID));

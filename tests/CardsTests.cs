@@ -1,4 +1,4 @@
-// Cards and trivia (issue 5): catalog, map cards, trivia, album and video, through the player and the server stand-in.
+// Cards and trivia: catalog, map cards, trivia, album and video, through the player and the server stand-in.
 using Newtonsoft.Json.Linq;
 
 public class CardsTests

@@ -1,4 +1,4 @@
-// In-game jobs (issue 3): entering, walking, other players, their profiles, skins and quitting, through the player.
+// In-game jobs: entering, walking, other players, their profiles, skins and quitting, through the player.
 using Newtonsoft.Json.Linq;
 
 public class InGameTests

@@ -144,7 +144,6 @@ namespace NorviRen.FollowDORLATRA.Networking
 
         private void SendPosition(int id, Coordinates c, DataSource service)
         {
-            Player _p = GameManager.Instance.User;
             JSONObject json = new JSONObject();
             // Values are sent as strings, with a dot as the decimal separator on every device.
             json.AddField("id", id.ToString());
